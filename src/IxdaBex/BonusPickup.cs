@@ -1,0 +1,28 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using IxdaBex.Common;
+
+namespace IxdaBex {
+
+  public class BonusPickup : Pickup {
+    public GameObject signalObject;
+
+    /// <summary>
+    /// Spawns a floating score marker, unparents it so it stays in place, then hides the pickup.
+    /// </summary>
+    private void OnTriggerEnter(Collider other) {
+      PickupSignal pickup = signalObject.RetreiveFromPool(transform).GetComponent<PickupSignal>();
+      pickup.transform.position = transform.position;
+      pickup.transform.SetParent (null, true);
+      pickup.GetComponent<PickupSignal> ().SetPickup (this);
+      // A zero delay still hides the pickup one frame later.
+      StartCoroutine(SetActiveLater(false, 0));
+    }
+
+    IEnumerator SetActiveLater(bool active, float delay) {
+      yield return new WaitForSecondsRealtime (delay);
+      gameObject.SetActive(active);
+    }
+  }
+}

@@ -1,0 +1,49 @@
+using UnityEngine;
+
+namespace IxdaBex.Common
+{
+    [AddComponentMenu("IxdaBex/Scene/Key Listener")]
+    public class KeyListener : MonoBehaviour
+    {
+        public bool escapeToQuit = false;
+
+        /// <summary>
+        /// OnGUI can run several times per frame; each call within the key-down frame sees the
+        /// press.
+        /// </summary>
+        private void OnGUI()
+        {
+            if (Input.GetKeyDown(KeyCode.Escape))
+            {
+                quit();
+            }
+        }
+
+        public void quit()
+        {
+            if (escapeToQuit)
+            {
+                Application.Quit();
+            }
+            else
+            {
+                SceneUtil s = gameObject.GetComponent<SceneUtil>();
+                if (s != null)
+                {
+                    // potentially have pause screen to intercept escape and return to main,
+                    // otherwise go to main
+                    if (s.pauseScreen != null)
+                    {
+                        // Empty string argument passed as shown; its meaning lies in SceneUtil.
+                        s.pauseScene(string.Empty);
+                    }
+                    else
+                    {
+                        // Scene index 0 in the build settings.
+                        s.loadScene(0);
+                    }
+                }
+            }
+        }
+    }
+}
