@@ -84,6 +84,9 @@ public class BallGameManager : MonoBehaviour
         this.state.OnGameCoinsIncremented.AddListener(this.achievements.OnCoinsIncremented);
         this.state.OnGameCoinsUpdated.AddListener(this.achievements.OnCoinsUpdated);
 
+        this.savedData.OnBallPurchased.AddListener(this.achievements.OnBallPurchased);
+        this.savedData.OnFacebookShare.AddListener(this.achievements.OnGameShared);
+
         // Achievements and reward collections are recorded through saved data.
         this.achievements.OnAchievement.AddListener(this.savedData.OnAchievement);
         this.achievements.OnRewardCollected.AddListener(this.savedData.OnRewardCollected);

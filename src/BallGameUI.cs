@@ -4,13 +4,10 @@ using UnityEngine.Advertisements;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 using IxdaBex;
-using IxdaBex.Ads;
-using IxdaBex.Ball;
 using DRAROVIO.CloudPrefs;
 using IxdaBex.Common;
-using IxdaBex.Iap;
 using IxdaBex.Share;
-using IxdaBex.UI;
+using Debug = IxdaBex.Debug;
 
 /// <summary>
 /// UI support class with methods designed to be hooked up to Unity UI events.

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Advertisements;
 using IxdaBex;
+using Debug = IxdaBex.Debug;
 using TMPro;
 
 public class GameLoader : MonoBehaviour {

@@ -4,8 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using IxdaBex.Common;
-using IxdaBex.Common.Audio;
-using IxdaBex.Common.Audio.Tracks;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 

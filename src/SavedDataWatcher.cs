@@ -3,6 +3,7 @@ using System.Collections;
 using IxdaBex;
 using TMPro;
 using IxdaBex.Common;
+using Debug = IxdaBex.Debug;
 
 public class SavedDataWatcher : MonoBehaviour {
 

@@ -454,7 +454,7 @@ namespace IxdaBex
                 {
                     BallGameState.instance.GameBonusPoints += pickup.points;
                 }
-                if (pickup.type == Pickup.Type.COIN)
+                if (pickup.type == Pickup.Type.Coin)
                 {
                     // Each coin pickup adds exactly one coin.
                     BallGameState.instance.GameCoins += 1; // I suppose we could get more for some pickups

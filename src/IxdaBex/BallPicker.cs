@@ -176,6 +176,20 @@ namespace IxdaBex {
             moveBalls();
         }
 
+        /// <summary>
+        /// The dialog's choose button: an owned ball becomes current; one not owned is bought first
+        /// when the coins cover its price, and otherwise nothing changes.
+        /// </summary>
+        public void chooseBall() {
+            var ball = CurrentBall;
+            if (!SavedData.IsBallOwned(ball.ballKey)) {
+                if (SavedData.TotalCoins < ball.PriceCoins) return;
+                SavedData.DecrementCoins(ball.PriceCoins);
+                SavedData.PurchaseBall(ball);
+            }
+            ballLibrary.CurrentBall = ball;
+        }
+
         void moveBalls() {
             StartCoroutine(doMoveBalls());
         }

@@ -3,7 +3,6 @@ using System.Collections;
 using TMPro;
 using IxdaBex;
 using IxdaBex.Common;
-using IxdaBex.Common.Internal;
 
 namespace IxdaBex {
   public class EndGamePanel : MonoBehaviour {

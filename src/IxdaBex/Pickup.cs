@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using IxdaBex.Common;
-using IxdaBex.Main;
 
 namespace IxdaBex {
 

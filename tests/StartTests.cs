@@ -1,0 +1,45 @@
+// J1 start-up to the main menu, J2 the demo rounds.
+using IxdaBex;
+using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void StartUpOpensTheTitleOverADemoAndUnloadsTheLoader()
+    {
+        Play.Start(toMenu: false);
+        var loader = Host.FindByName("GameLoader");
+        Assert.NotNull(loader);
+        Host.RunFrame();
+        // Held at 0.9 until every scene has loaded: nothing of the main scene is awake yet.
+        Assert.False(Singleton.get());
+        Host.RunSeconds(3f);
+        Assert.True(Singleton.get());
+        Assert.True(UiResources.instance.IsReady);
+        Assert.StartsWith("TitleScreenUI", Play.Screens);
+        Assert.True(BallGameState.instance.DemoMode);
+        Assert.False(loader);
+        Assert.Equal(-1, SceneManager.GetSceneByName(Scenes.Loader).buildIndex);
+    }
+
+    [Fact]
+    public void DemoRoundsResetAtOnceAndRecordNothing()
+    {
+        Play.Start();
+        var player = BallGamePlayer.inst;
+        int resets = 0;
+        BallGameState.instance.OnGameStarted.AddListener(() => resets++);
+        var ballsUsed = new HashSet<Mesh>();
+        var starts = Host.Log.Count(l => l.Contains("RESETTING GAME"));
+        Host.RunSeconds(60f);
+        Assert.True(Host.Log.Count(l => l.Contains("RESETTING GAME")) - starts >= 5);
+        Assert.Equal(0, resets);                       // the player resets itself, no new game is started
+        Assert.Equal(0, BallGameState.instance.GamePoints);
+        Assert.Equal(0, SavedData.GamePlayed);
+        Assert.DoesNotContain(StandIn.Analytics.Events.Recorded, e => e.name == "endGame");
+        Assert.DoesNotContain("EndGameDialog", Play.Screens);
+    }
+}
