@@ -181,7 +181,9 @@ public class BallGameState : MonoBehaviour
 
         this.DemoMode = demoMode;
 
-        // Reset the game stats
+        // Reset the game stats; the last game's values are cleared first, so the resets report no
+        // negative increments to the running totals.
+        this._gameCoins = this._gameDistance = this._gameBonusPoints = this._gamePoints = 0;
         this.GameCoins = 0;
         this.GameDistance = 0;
         this.GameBonusPoints = 0;

@@ -7,7 +7,7 @@ public class BucketObstacle : Obstacle {
   private AudioSource audio;
   private Quaternion startRotation;
   private bool _triggered;
-  private void Start() {
+  private void Awake() {
     audio = GetComponent<AudioSource>();
     startRotation = transform.localRotation;
   }
