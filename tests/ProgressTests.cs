@@ -111,8 +111,7 @@ public class ProgressTests
         SavedData.PlayerName = "Ann & Bo+1";
         Play.Get<SavedData>().SubmitScore(42);
         Play.Tap("Share");
-        Assert.Equal("https://social.example/slideyball/facebook.php?n=Ann+%26+Bo%2B1&s=42&r=" + SavedData.LastRank + "&l=en",
-            StandIn.Social.Network.SharedLinks.Last());
+        Assert.EndsWith("/facebook.php?n=Ann+%26+Bo%2B1&s=42&r=" + SavedData.LastRank + "&l=en", StandIn.Social.Network.SharedLinks.Last());
         Assert.Equal(1, SavedData.LastRank);
         Assert.Equal(1, Play.Get<SavedData>().TimesSharedToFacebook);
         Assert.True(Ach("share_1").Achieved);

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
         // Runtime listeners: never serialized, so Instantiate does not copy them.
         [NonSerialized] internal List<Delegate> _listeners = new List<Delegate>();
         internal List<Delegate> Listeners => _listeners ??= new List<Delegate>();
-        public void RemoveAllListeners() => Listeners.Clear();
         protected void Add(Delegate d) { if (d != null) Listeners.Add(d); }
         protected void Remove(Delegate d) { int i = Listeners.LastIndexOf(d); if (i >= 0) Listeners.RemoveAt(i); }
         protected Delegate[] Snapshot() => Listeners.ToArray();

@@ -14,7 +14,7 @@ namespace StandIn
         public static int FrameRate { get; set; } = 60;
 
         static string s_dataPath;
-        /// The folder for Application.persistentDataPath: STANDIN_DATA, else ~/.local/share/slideball-standin.
+        /// The folder for Application.persistentDataPath: STANDIN_DATA, else ~/.local/share/ballgame-standin.
         public static string PersistentDataPath
         {
             get
@@ -23,7 +23,7 @@ namespace StandIn
                 {
                     var env = Environment.GetEnvironmentVariable("STANDIN_DATA");
                     s_dataPath = !string.IsNullOrEmpty(env) ? env
-                        : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "slideball-standin");
+                        : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "ballgame-standin");
                 }
                 Directory.CreateDirectory(s_dataPath);
                 return s_dataPath;
