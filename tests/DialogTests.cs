@@ -1,5 +1,4 @@
 // J8 pause, resume and the back key, J9 dialogs, panels and transitions, J10 settings, J19 prompts.
-using System.Reflection;
 using IxdaBex;
 using IxdaBex.Common;
 using StandIn;
@@ -193,10 +192,7 @@ public class DialogTests
         Assert.Same(low, shaded.GetComponent<Renderer>().sharedMaterial);
         Play.Tap("Close");
 
-        Host.Reset();                                                   // the next run keeps the saved data
-        typeof(Play).GetMethod("ResetStatics", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, null);
-        Scenes.Start();
-        Host.RunSeconds(3f);
+        Play.Start(keepData: true);                                     // the next run keeps the saved data
         Assert.Equal(1, QualitySettings.GetQualityLevel());
         Play.Tap("Settings");
         Assert.Equal(0.4f, Control<Slider>("SfxVolume").value);

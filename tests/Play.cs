@@ -10,10 +10,10 @@ using Xunit;
 
 public static class Play
 {
-    /// <summary>Resets the engine, the saved data and the game's statics, then starts the program.</summary>
-    public static void Start(bool toMenu = true)
+    /// <summary>Resets the engine, the saved data (unless kept) and the game's statics, then starts the program.</summary>
+    public static void Start(bool toMenu = true, bool keepData = false)
     {
-        Host.Reset(true);
+        Host.Reset(!keepData);
         ResetStatics();
         Scenes.Start();
         if (toMenu) Host.RunSeconds(3f);

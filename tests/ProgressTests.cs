@@ -14,15 +14,6 @@ public class ProgressTests
     static IAchievement Ach(string id) => Manager.achievements.First(a => a.Id == id);
     const DrarovioCloudPrefs.ValueStore Cloud = DrarovioCloudPrefs.ValueStore.Cloud;
 
-    /// <summary>Starts the program again on the same saved data, as a new process would.</summary>
-    static void Restart()
-    {
-        Host.Reset();
-        typeof(Play).GetMethod("ResetStatics", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-        Scenes.Start();
-        Host.RunSeconds(3f);
-    }
-
     [Fact]
     public void AchievementsPopUpSurviveARestartAndPayTheirRewardOnce()
     {
@@ -43,7 +34,7 @@ public class ProgressTests
         Assert.Contains("EndGameDialog", Play.Screens);
         Assert.True(Host.FindByName("RewardsAvailable").activeSelf);
 
-        Restart();
+        Play.Start(keepData: true);
         var points = (AchievementObject)Ach("points_100");
         Assert.True(points.Achieved);
         Assert.True(Manager.IsRewardAvailable);
@@ -57,7 +48,7 @@ public class ProgressTests
         Assert.DoesNotContain("RewardPopup", Play.Screens);
         Assert.Equal(coins + 250, SavedData.TotalCoins);
         Assert.False(Manager.IsRewardAvailable);
-        Restart();
+        Play.Start(keepData: true);
         Assert.True(Ach("points_100").RewardCollected);
     }
 

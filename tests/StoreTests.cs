@@ -1,5 +1,4 @@
 // J11 ball picker, J12 store and in-app purchases, J13 coins counter, J16 ads.
-using System.Reflection;
 using IxdaBex;
 using IxdaBex.Common;
 using StandIn;
@@ -14,15 +13,6 @@ public class StoreTests
 {
     static UiResourceDef Bar => UiResources.instance.Get("CoinsBar");
     static bool BarOpen => Play.Screens.Contains("CoinsBar");
-
-    /// <summary>A new run on the saved data as it is.</summary>
-    static void Restart()
-    {
-        Host.Reset();
-        typeof(Play).GetMethod("ResetStatics", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-        Scenes.Start();
-        Host.RunSeconds(3f);
-    }
 
     [Fact]
     public void BallPickerTurnsShowsPricesChoosesAndBuys()
@@ -147,7 +137,7 @@ public class StoreTests
             Host.RunSeconds(3f);
             Assert.False(BarOpen);
         }
-        Restart();                                            // seeded once: the spent balance stays
+        Play.Start(keepData: true);                                            // seeded once: the spent balance stays
         Assert.Equal(50, SavedData.TotalCoins);
     }
 
