@@ -2,7 +2,6 @@
 using IxdaBex;
 using IxdaBex.Common;
 using StandIn;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,7 +10,6 @@ public class DialogTests
 {
     static Image Backdrop => Host.FindByName("DialogCanvas").GetComponent<Image>();
     static GameObject Screen(string name) => Host.FindByName(name, true);
-    static T Control<T>(string name) where T : Component => Screen("SettingsDialog").GetComponentsInChildren<T>(true).First(c => c.name == name);
 
     [Fact]
     public void PauseStopsTimeUntilClosedAndBackWithNoDialogGoesToTheHandler()
@@ -172,14 +170,12 @@ public class DialogTests
         Assert.Same(high, shaded.GetComponent<Renderer>().sharedMaterial);
         Assert.Equal(1024, picked.renderTex.width);
         Play.Tap("Settings");
-        Assert.Equal(1f, Control<Slider>("SfxVolume").value);
-        Assert.Equal(3f, Control<Slider>("Graphics").value);
-        Assert.True(Control<Toggle>("VisibleBeat").isOn);
-        Control<Slider>("SfxVolume").value = 0.4f;
-        Control<Slider>("MusicVolume").value = 0.2f;
-        Control<Toggle>("VisibleBeat").isOn = false;
-        Control<Slider>("Graphics").value = 1;
-        Control<TMP_Dropdown>("Language").value = 2;
+        Assert.Contains("slider SfxVolume: 1\n  slider MusicVolume: 1\n  toggle VisibleBeat: on\n  slider Graphics: 3\n  dropdown Language: English", Play.Screens);
+        Play.Do("set SfxVolume 7");                                     // clamped to the preference's range
+        Assert.Contains("slider SfxVolume: 1\n", Play.Screens);
+        foreach (var line in new[] { "set SfxVolume 0.4", "set MusicVolume 0.2", "set VisibleBeat off", "set Graphics 1", "set Language German" })
+            Assert.StartsWith("set ", Play.Do(line));
+        Assert.Contains("slider SfxVolume: 0.4\n  slider MusicVolume: 0.2\n  toggle VisibleBeat: off\n  slider Graphics: 1\n  dropdown Language: German", Play.Screens);
         Assert.Equal(0.4f, Preferences.getPreferenceValue<float>(Preferences.Key.SfxVolume));
         Assert.Equal(0.2f, Preferences.getPreferenceValue<float>(Preferences.Key.MusicVolume));
         Assert.False(Preferences.getPreferenceValue<bool>(Preferences.Key.VisibleBeat));
@@ -195,11 +191,7 @@ public class DialogTests
         Play.Start(keepData: true);                                     // the next run keeps the saved data
         Assert.Equal(1, QualitySettings.GetQualityLevel());
         Play.Tap("Settings");
-        Assert.Equal(0.4f, Control<Slider>("SfxVolume").value);
-        Assert.Equal(0.2f, Control<Slider>("MusicVolume").value);
-        Assert.False(Control<Toggle>("VisibleBeat").isOn);
-        Assert.Equal(1f, Control<Slider>("Graphics").value);
-        Assert.Equal(2, Control<TMP_Dropdown>("Language").value);
+        Assert.Contains("slider SfxVolume: 0.4\n  slider MusicVolume: 0.2\n  toggle VisibleBeat: off\n  slider Graphics: 1\n  dropdown Language: German", Play.Screens);
     }
 
     [Fact]

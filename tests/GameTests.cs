@@ -1,6 +1,6 @@
 // J3 play, J4 the track, J5 steering by drag, J6 pickups, obstacles and hits, J7 the end of a game.
 // The stand-in has no contacts: the tests hold the ball on the track and deliver triggers and
-// collisions as the physics engine would.
+// collisions as the physics engine would, with the example's roll, touch and hit lines.
 using IxdaBex;
 using IxdaBex.Common;
 using StandIn;
@@ -24,30 +24,17 @@ public class GameTests
         Play.Tap("Play");
     }
 
-    /// <summary>Once the claw lets go, the track holds the ball up as it rolls along x.</summary>
-    static void Roll(float seconds, float speed = 6f)
+    /// <summary>The active T of that name nearest to the ball, which touch meets; rolls until it lies at least that far ahead.</summary>
+    static T Nearest<T>(string name, float ahead = 0f) where T : Component
     {
-        for (int i = 0; i < seconds * Host.FrameRate; i++)
+        for (int i = 0; i < 40; i++)
         {
-            if (!Body.isKinematic)
-            {
-                Body.position = new Vector3(Body.position.x, 0.5f, 0f);
-                Body.velocity = new Vector3(speed, 0f, 0f);
-            }
-            Host.RunFrame();
+            var found = Track.GetComponentsInChildren<T>().Where(c => c.name == name + "(Clone)")
+                .OrderBy(c => (c.transform.position - Body.position).sqrMagnitude).FirstOrDefault();
+            if (found && found.transform.position.x - Body.position.x >= ahead) return found;
+            Play.Do("roll 0.5");
         }
-    }
-
-    static T OnTrack<T>() where T : Component
-    {
-        for (int i = 0; i < 20; i++)
-        {
-            // The farthest ahead, so that it stays in view for a while.
-            var found = Track.GetComponentsInChildren<T>().LastOrDefault(c => c.GetType() == typeof(T));
-            if (found) return found;
-            Roll(1f);
-        }
-        throw new Xunit.Sdk.XunitException("no " + typeof(T).Name + " on the track");
+        throw new Xunit.Sdk.XunitException("no " + name + " on the track");
     }
 
     static void Drag(Vector3 world, float dx)
@@ -89,7 +76,7 @@ public class GameTests
         Assert.Equal(1, Host.AdsShown);
         Assert.StartsWith("GameUI", Play.Screens);
 
-        Roll(4f);
+        Play.Do("roll 4");
         Assert.False(Player.theClaw.gameObject.activeSelf);
         Assert.True(Camera.main.transform.position.x >= Body.position.x + Player.minCameraDistance - 0.01f);
         Assert.InRange((int)(Body.position.x / 3f - 5f) - BallGameState.instance.GameDistance, 0, 1);
@@ -122,7 +109,7 @@ public class GameTests
         Assert.Contains(panels.Skip(3), p => p.GetComponentInChildren<Pickup>());
 
         var firstEmpty = panels[2];
-        Roll(9f, 20f);
+        Play.Do("roll 9 20");
         panels = Panels;
         Assert.Equal(20, panels.Length);
         Assert.DoesNotContain(panels, p => p.name.StartsWith("Start"));
@@ -148,7 +135,7 @@ public class GameTests
 
         SavedData.CurrentBall = "ball_classic";
         Play.Tap("Play");
-        Roll(10f, 20f);
+        Play.Do("roll 10 20");
         var cam = Camera.main;
         bool InView(LevelPanel p) => cam.WorldToViewportPoint(p.transform.position).y is > 0.15f and < 0.85f;
         var pair = Panels.First(p => p.isConnected && InView(p));
@@ -161,7 +148,7 @@ public class GameTests
 
         static bool Still(LevelPanel p) => p.GetComponent<Rigidbody>().velocity == Vector3.zero;
         LevelPanel blank = null;
-        for (int i = 0; i < 60 && !blank; i++, Roll(0.1f, 20f))
+        for (int i = 0; i < 60 && !blank; i++, Play.Do("roll 0.1 20"))
             blank = Panels.FirstOrDefault(p => p.isBlank && InView(p) && Still(p.panelAbove) && Still(p.panelBelow));
         Drag(blank.transform.position - new Vector3(0.5f, 0f, 0f), -100);
         Assert.True(blank.panelAbove.GetComponent<Rigidbody>().velocity.z > 0.5f);
@@ -193,55 +180,49 @@ public class GameTests
     public void PickupsObstaclesAndHitsAsThePhysicsEngineReportsThem()
     {
         StartGame("ball_earth");                                  // mass 1.5
-        Roll(3f);
+        Play.Do("roll 3");
         var state = BallGameState.instance;
-        var ballCollider = Player.GetComponent<Collider>();
 
-        var coin = OnTrack<Pickup>();
-        while (coin.type != Pickup.Type.Coin) { Roll(0.5f); coin = OnTrack<Pickup>(); }
-        Host.Trigger(Player.gameObject, coin.GetComponent<Collider>());
+        var coin = Nearest<Pickup>("Coin");
+        Play.Do("touch Coin");
         Assert.Equal(1, state.GameCoins);
         Assert.Contains(Host.Sounds, s => s.Clip == coin.PickupSound);
 
-        var bonus = OnTrack<BonusPickup>();
-        int points = state.GamePoints;
-        Host.Trigger(Player.gameObject, bonus.GetComponent<Collider>());
-        Host.Trigger(bonus.gameObject, ballCollider);
+        var bonus = Nearest<BonusPickup>("Bonus");
+        Play.Do("touch Bonus");
         Assert.Equal(25, state.GameBonusPoints);
-        Assert.Equal(points + 25, state.GamePoints);
+        Assert.Equal(state.GameDistance + 25, state.GamePoints);
         var signal = Host.AllRoots().Select(r => r.GetComponent<PickupSignal>()).Single(s => s);
         var label = signal.GetComponentInChildren<TMP_Text>();
         Assert.Equal("+25", label.text);
-        Roll(1f);
+        Play.Do("roll 0.9");
         Assert.False(bonus.gameObject.activeSelf);
         Assert.Equal(4f, signal.transform.position.y, 1);        // rising 2 a second from 2
         Assert.Equal(0.5f, label.color.a, 1);
-        Roll(1.5f);
+        Play.Do("roll 1.5");
         Assert.False(signal.gameObject.activeSelf);
         Assert.Equal("Inactive", signal.transform.parent.name);  // back in its pool
 
-        var zone = OnTrack<SpeedZone>();
+        var zone = Nearest<SpeedZone>("SpeedZone");
         float before = Body.velocity.x;
-        Host.Trigger(zone.gameObject, ballCollider, stay: true);
-        Host.RunFrame();
-        Assert.Equal(before + 10f / 1.5f * Time.fixedDeltaTime, Body.velocity.x, 2);
+        Play.Do("touch SpeedZone");                              // a push in each fixed step, the last one due next
+        Assert.Equal(before + 5 * 10f / 1.5f * Time.fixedDeltaTime, Body.velocity.x, 2);
         Assert.Equal(Mathf.Repeat(10f * Time.time * 0.02f, 1f), zone.GetComponent<MeshRenderer>().sharedMaterial.mainTextureOffset.y, 3);
 
-        var bucket = OnTrack<BucketObstacle>();
+        var bucket = Nearest<BucketObstacle>("Bucket", 8f);
         int sounds = Host.Sounds.Count(s => s.Source == bucket.GetComponent<AudioSource>());
-        Host.Trigger(bucket.gameObject, ballCollider);
-        Roll(1.6f);
+        Play.Do("touch Bucket");
+        Play.Do("roll 1.5 4");                                   // slower, so that the bucket stays in view
         Assert.Equal(180f, bucket.transform.localRotation.eulerAngles.y, 1);     // tipped over from the prefab's upright
-        Roll(1.6f);
+        Play.Do("roll 1.6 4");
         Assert.Equal(Quaternion.identity, bucket.transform.localRotation);
         Assert.Equal(sounds + 2, Host.Sounds.Count(s => s.Source == bucket.GetComponent<AudioSource>()));
 
         var hits = Player.gameObject.AddComponent<Hits>();
-        var panel = Panels[0].gameObject;
         int hitSounds = Host.Sounds.Count(s => s.Clip.name == "ball_earth_hit");
-        Host.Collide(Player.gameObject, panel, new Vector3(0, -10f, 0));     // 15: soft
+        Play.Do("hit 10");                                       // 15: soft
         Assert.Empty(hits.forces);
-        Host.Collide(Player.gameObject, panel, new Vector3(0, -20f, 0));     // 30: hard
+        Play.Do("hit 20");                                       // 30: hard
         Assert.Equal(new[] { 30f }, hits.forces);
         var hit = Host.Sounds.Last();
         Assert.Equal(("ball_earth_hit", 0.3f), (hit.Clip.name, hit.VolumeScale));
@@ -254,9 +235,9 @@ public class GameTests
         StartGame();
         var state = BallGameState.instance;
         int coinsBefore = SavedData.TotalCoins;
-        Roll(3f);
-        Roll(3f, 26f);                                           // past x 75: over 20 points
-        Host.Trigger(Player.gameObject, OnTrack<Pickup>().GetComponent<Collider>());
+        Play.Do("roll 3");
+        Play.Do("roll 3 26");                                           // past x 75: over 20 points
+        Play.Do("touch Coin");
         // Let go: the ball falls through the track and is lost below y -8.
         for (int i = 0; i < 300 && Text("Score") == null; i++) Host.RunFrame();
         int score = state.GamePoints, coins = state.GameCoins;

@@ -35,16 +35,14 @@ public class ProgressTests
         Assert.True(Host.FindByName("RewardsAvailable").activeSelf);
 
         Play.Start(keepData: true);
-        var points = (AchievementObject)Ach("points_100");
-        Assert.True(points.Achieved);
+        Assert.True(Ach("points_100").Achieved);
         Assert.True(Manager.IsRewardAvailable);
         int coins = SavedData.TotalCoins;
-        points.CollectReward();
-        Host.RunSeconds(1f);
+        Play.Tap("Achievements");
+        Play.Tap("Collect points_100");
         Assert.Contains("text RewardName: \"250 coins\"", Play.Screens);
         Play.Tap("Collect");
-        points.CollectReward();
-        Host.RunSeconds(1f);
+        Play.Tap("Collect points_100");
         Assert.DoesNotContain("RewardPopup", Play.Screens);
         Assert.Equal(coins + 250, SavedData.TotalCoins);
         Assert.False(Manager.IsRewardAvailable);
@@ -87,8 +85,8 @@ public class ProgressTests
         Assert.True(Ach("balls_2").Achieved);
         Host.RunSeconds(1f);
         Assert.Contains("text AchievementName: \"Own 2 balls\"", Play.Screens);
-        ((AchievementObject)Ach("balls_2")).CollectReward();
-        Host.RunSeconds(1f);
+        Play.Tap("Achievements");
+        Play.Tap("Collect balls_2");
         Assert.Contains("text RewardName: \"A new ball\"", Play.Screens);
         Assert.False(SavedData.IsBallOwned("ball_lava"));
         Play.Tap("Collect");
@@ -109,7 +107,7 @@ public class ProgressTests
         Assert.Contains("Share your results 1 times", Play.Screens);
 
         int coins = SavedData.TotalCoins;
-        StandIn.Social.Network.NextInviteRecipients = 3;
+        Play.Do("friends 3");
         Play.Tap("Invite");
         Assert.Equal(coins + 3 * 50, SavedData.TotalCoins);
         Assert.Contains("text Coins: \"" + Utils.FormatInt(coins + 150) + "\"", Play.Screens);
@@ -182,7 +180,7 @@ public class ProgressTests
     {
         Play.Start();
         Play.Tap("Settings");
-        Host.FindByName("Language").GetComponent<TMP_Dropdown>().value = (int)Preferences.Language.German;
+        Play.Do("set Language German");
         Play.Tap("Close");
         var loc = LocalisationManager.get();
         Assert.Equal("de", loc.languageCode());

@@ -357,7 +357,7 @@ namespace UnityEngine
             {
                 s_fixedAccum -= Time._fixedDeltaTime;
                 Time._inFixedStep = true;
-                try { ForEachLive("FixedUpdate"); Physics.StandInStep(Time._fixedDeltaTime); }
+                try { ForEachLive("FixedUpdate"); Physics.StandInStep(Time._fixedDeltaTime); StandIn.Host.EndFixedStep(); }
                 finally { Time._inFixedStep = false; }
             }
             Physics.StandInDispatchMouse();

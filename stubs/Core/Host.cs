@@ -10,6 +10,9 @@ namespace StandIn
         public static event Action OnReset;
         /// Every line written through Debug, errors prefixed with "Error: ".
         public static List<string> Log { get; } = new List<string>();
+        /// Raised at the end of each fixed step, after the physics step, where the physics engine sends its contacts.
+        public static event Action FixedStep;
+        internal static void EndFixedStep() => FixedStep?.Invoke();
         /// Frames per simulated second: each RunFrame advances the clocks by 1/FrameRate.
         public static int FrameRate { get; set; } = 60;
 

@@ -1,7 +1,7 @@
 // Stands in for the engine's physics: Rigidbody integrated with gravity in the fixed step; box, sphere
 // and mesh colliders with bounds for Physics.Raycast; mouse presses sent to the collider under the
 // mouse. There is no contact detection: the host delivers collisions and triggers (Host.Collide,
-// Host.Trigger) as the physics engine would.
+// Host.Trigger, in the fixed steps through Host.FixedStep) as the physics engine would.
 using System;
 using System.Collections.Generic;
 
@@ -294,8 +294,12 @@ namespace StandIn
             other.SendMessage(msg, Make(-relativeVelocity), SendMessageOptions.DontRequireReceiver);
         }
 
-        /// target enters (or stays in) a trigger contact with other: OnTriggerEnter (or OnTriggerStay) to target.
-        public static void Trigger(GameObject target, Collider other, bool stay = false)
-            => target.SendMessage(stay ? "OnTriggerStay" : "OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+        /// Two colliders enter (or stay in) a trigger contact: OnTriggerEnter (or OnTriggerStay) to each, with the other.
+        public static void Trigger(Collider a, Collider b, bool stay = false)
+        {
+            string msg = stay ? "OnTriggerStay" : "OnTriggerEnter";
+            a.gameObject.SendMessage(msg, b, SendMessageOptions.DontRequireReceiver);
+            b.gameObject.SendMessage(msg, a, SendMessageOptions.DontRequireReceiver);
+        }
     }
 }
