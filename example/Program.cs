@@ -71,8 +71,7 @@ public static class Program
                 var ball = BallGamePlayer.inst;
                 var panel = Host.AllRoots().SelectMany(r => r.GetComponentsInChildren<LevelPanel>())
                     .OrderBy(p => Math.Abs(p.transform.position.x - ball.transform.position.x)).First();
-                Host.Collide(ball.gameObject, panel.gameObject, new Vector3(0f, -F(1), 0f));
-                Host.RunFrame();
+                AtFixedStep(() => Host.Collide(ball.gameObject, panel.gameObject, new Vector3(0f, -F(1), 0f)));
                 return "hit " + panel.name + " at " + words[1];
             case "set" when words.Length >= 3:
                 var value = string.Join(" ", words.Skip(2));
@@ -104,9 +103,18 @@ public static class Program
         }
     }
 
+    /// <summary>Runs a frame whose fixed step ends with the contact, as the physics engine sends it.</summary>
+    static void AtFixedStep(System.Action contact)
+    {
+        System.Action once = null;
+        once = () => { Host.FixedStep -= once; contact(); };
+        Host.FixedStep += once;
+        Host.RunFrame();
+    }
+
     /// <summary>
     /// The ball meets the nearest active collider named name or name(Clone), as the physics engine reports
-    /// it: a trigger gets OnTriggerEnter, then OnTriggerStay in the fixed steps of a short contact; a solid
+    /// it: a trigger gets OnTriggerEnter, then OnTriggerStay, in the fixed steps of a short contact; a solid
     /// collider gets OnCollisionEnter; each to both sides.
     /// </summary>
     static string Touch(string name)
@@ -118,17 +126,16 @@ public static class Program
         if (other == null) return "no " + name + " in the loaded scenes";
         if (other.isTrigger)
         {
-            Host.Trigger(ball, other);
-            System.Action stay = () => Host.Trigger(ball, other, true);
-            Host.FixedStep += stay;
+            int steps = 0;
+            System.Action contact = () => Host.Trigger(ball, other, steps++ > 0);
+            Host.FixedStep += contact;
             try { Host.RunSeconds(0.1f); }
-            finally { Host.FixedStep -= stay; }
+            finally { Host.FixedStep -= contact; }
         }
         else
         {
             var moving = other.GetComponentInParent<Rigidbody>();
-            Host.Collide(ball.gameObject, other.gameObject, BallGamePlayer.inst.RigidBody.velocity - (moving ? moving.velocity : Vector3.zero));
-            Host.RunFrame();
+            AtFixedStep(() => Host.Collide(ball.gameObject, other.gameObject, BallGamePlayer.inst.RigidBody.velocity - (moving ? moving.velocity : Vector3.zero)));
         }
         return "touched " + other.name;
     }

@@ -213,9 +213,9 @@ public class ComponentTests
     {
         Play.Start();
         var canvas = Canvas().transform;
-        var raster = Widget<RasterText>(canvas, r => { r.font = Font(); r.align = TextAlignment.Right; });
-        raster.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 50);
-        raster.setText("12");
+        // Its text set on the object, as a scene sets it: shown once the canvas lays the rectangle out.
+        var raster = Widget<RasterText>(canvas, r => { r.font = Font(); r.align = TextAlignment.Right; r.text = "12"; r.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 50); });
+        Host.RunFrame();
         // Glyphs 20 and 30 wide, 40 high, scaled by min(200 / 50, 50 / 40) and pushed right by 137.5.
         Assert.Equal(new[] { 137.5f, 162.5f }, raster.GetComponentsInChildren<Image>().Select(g => g.rectTransform.anchoredPosition.x));
 

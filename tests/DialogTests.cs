@@ -2,6 +2,7 @@
 using IxdaBex;
 using IxdaBex.Common;
 using StandIn;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -107,6 +108,7 @@ public class DialogTests
         Host.RunFrames(6);
         var settings = Screen("SettingsDialog").transform;
         Assert.True(settings.localPosition.y > 100f);
+        Assert.False(Host.Tap("Play"));                                 // the title lies under the backdrop
         Assert.InRange(Backdrop.color.a, 0.1f, 0.5f);
         Host.RunSeconds(1f);
         Assert.Equal(0f, settings.localPosition.y, 3);
@@ -184,6 +186,9 @@ public class DialogTests
         Assert.Equal(1, QualitySettings.GetQualityLevel());
         Assert.Equal(0.033333335f, Time.fixedDeltaTime);
         Assert.Equal(30, Application.targetFrameRate);
+        var fps = new GameObject("Fps", typeof(TextMeshProUGUI), typeof(FpsCounter)).GetComponent<TMP_Text>();
+        Host.RunSeconds(0.5f);
+        Assert.Equal("30.00", fps.text);                               // the frames run at the game's rate
         Assert.Equal(512, picked.renderTex.width);
         Assert.Same(low, shaded.GetComponent<Renderer>().sharedMaterial);
         Play.Tap("Close");

@@ -59,11 +59,14 @@ public class GameTests
         SavedData.CurrentBall = "ball_classic";
         Assert.True(Host.Tap("Play"));
         var shown = new List<string>();
+        var help = Player.helpScreen;
+        bool helped = false;
         for (int i = 0; i < 5 * Host.FrameRate; i++)
         {
             Host.RunFrame();
             var t = Text("CountdownText");
             if (!string.IsNullOrEmpty(t) && (shown.Count == 0 || shown[^1] != t)) shown.Add(t);
+            helped |= help && help.activeInHierarchy;
         }
         Assert.False(BallGameState.instance.DemoMode);
         Assert.Equal(new[] { "3", "2", "1" }, shown.Take(3));
@@ -72,7 +75,8 @@ public class GameTests
         Assert.Equal("", Text("CountdownText"));                 // cleared after the go
         Assert.Equal(1f, Player.theClaw.openPct);
         Assert.False(Body.isKinematic);
-        Assert.True(Player.helpScreen.activeSelf);               // high score still under 20
+        Assert.True(helped);                                     // high score still under 20
+        Assert.False(help);                                      // the hint played once and removed itself
         Assert.Equal(1, Host.AdsShown);
         Assert.StartsWith("GameUI", Play.Screens);
 
@@ -187,6 +191,8 @@ public class GameTests
         Play.Do("touch Coin");
         Assert.Equal(1, state.GameCoins);
         Assert.Contains(Host.Sounds, s => s.Clip == coin.PickupSound);
+        Play.Do("roll 1");
+        Assert.False(coin.gameObject.activeSelf);                // collected: it flew off the track
 
         var bonus = Nearest<BonusPickup>("Bonus");
         Play.Do("touch Bonus");
@@ -205,8 +211,8 @@ public class GameTests
 
         var zone = Nearest<SpeedZone>("SpeedZone");
         float before = Body.velocity.x;
-        Play.Do("touch SpeedZone");                              // a push in each fixed step, the last one due next
-        Assert.Equal(before + 5 * 10f / 1.5f * Time.fixedDeltaTime, Body.velocity.x, 2);
+        Play.Do("touch SpeedZone");                              // entered, then a push in each of 5 fixed steps, the last due next
+        Assert.Equal(before + 4 * 10f / 1.5f * Time.fixedDeltaTime, Body.velocity.x, 2);
         Assert.Equal(Mathf.Repeat(10f * Time.time * 0.02f, 1f), zone.GetComponent<MeshRenderer>().sharedMaterial.mainTextureOffset.y, 3);
 
         var bucket = Nearest<BucketObstacle>("Bucket", 8f);
@@ -227,6 +233,35 @@ public class GameTests
         var hit = Host.Sounds.Last();
         Assert.Equal(("ball_earth_hit", 0.3f), (hit.Clip.name, hit.VolumeScale));
         Assert.Equal(hitSounds + 1, Host.Sounds.Count(s => s.Clip.name == "ball_earth_hit"));
+    }
+
+    [Fact]
+    public void TheLavaBallBringsItsGlowAndAHitFlashesIt()
+    {
+        StartGame("ball_lava");
+        Play.Do("roll 5");
+        var lava = Player.GetComponentInChildren<LavaAnimation>();
+        var material = Player.GetComponent<MeshRenderer>().material;
+        var glows = new HashSet<Color>();
+        var lights = new HashSet<Color>();
+        for (int i = 0; i < 20; i++)
+        {
+            Play.Do("roll 0.1");
+            glows.Add(material.GetColor("_EmissionColor"));
+            lights.Add(lava.GetComponent<Light>().color);
+        }
+        Assert.True(glows.Count > 10 && lights.Count > 10);
+        Play.Do("hit 40");
+        Assert.Equal(lava.maxIllumination.ToString(), material.GetColor("_EmissionColor").ToString());
+        var smoke = lava.GetComponentInChildren<ParticleSystem>().main.startColor;
+        Assert.Equal((lava.hitSmokeMin, lava.hitSmokeMax), (smoke.colorMin, smoke.colorMax));
+
+        Play.Do("roll 1.5");                                     // back to its cycle
+        lava.gameObject.SetActive(false);
+        lava.SendMessage("BallCollision", 40f);                  // an inactive object gets no message
+        lava.gameObject.SetActive(true);
+        Play.Do("roll 0.2");
+        Assert.NotEqual(lava.maxIllumination.ToString(), material.GetColor("_EmissionColor").ToString());
     }
 
     [Fact]

@@ -34,7 +34,14 @@ public class StartTests
         BallGameState.instance.OnGameStarted.AddListener(() => resets++);
         var ballsUsed = new HashSet<Mesh>();
         var starts = Host.Log.Count(l => l.Contains("RESETTING GAME"));
-        Host.RunSeconds(60f);
+        float drift = 0f;                              // how far the start panels are steered off z 0
+        for (int i = 0; i < 60 * Host.FrameRate; i++)
+        {
+            Host.RunFrame();
+            foreach (var p in Host.FindByName("LevelBuilder").GetComponentsInChildren<LevelPanel>())
+                if (p.name.StartsWith("Start")) drift = Math.Max(drift, Math.Abs(p.transform.position.z));
+        }
+        Assert.InRange(drift, 0f, 2f);                 // within the track's random offset
         Assert.True(Host.Log.Count(l => l.Contains("RESETTING GAME")) - starts >= 5);
         Assert.Equal(0, resets);                       // the player resets itself, no new game is started
         Assert.Equal(0, BallGameState.instance.GamePoints);

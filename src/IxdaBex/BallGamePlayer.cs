@@ -459,6 +459,11 @@ namespace IxdaBex
                     // Each coin pickup adds exactly one coin.
                     BallGameState.instance.GameCoins += 1; // I suppose we could get more for some pickups
                 }
+                if (pickup.type != Pickup.Type.SpeedZone)
+                {
+                    // A collected pickup flies off towards pickupZoomTo and hides itself.
+                    pickup.zoomTo(this.pickupZoomTo.position, 1f);
+                }
             }
         }
     }

@@ -27,6 +27,21 @@ namespace UnityEngine
             }
         }
 
+        /// The canvases' layout, before rendering: each active rectangle under a canvas that is new to the layout
+        /// or has changed size gets OnRectTransformDimensionsChange.
+        internal static void LayOut()
+        {
+            foreach (var root in Engine.AllLoadedRoots().ToArray())
+                foreach (var rt in root.GetComponentsInChildren<RectTransform>())
+                {
+                    if (rt.GetComponentInParent<Canvas>() == null) continue;
+                    var size = rt.rect.size;
+                    if (rt._laidOut == size) continue;
+                    rt._laidOut = size;
+                    Engine.SendTo(rt._gameObject, "OnRectTransformDimensionsChange", null);
+                }
+        }
+
         /// A screen-space canvas with no canvas above it is sized to the screen in its own units.
         internal static void DriveRoot(RectTransform rt)
         {

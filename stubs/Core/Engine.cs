@@ -75,9 +75,11 @@ namespace UnityEngine
             return null;
         }
 
+        /// A message reaches the scripts of an active object only.
         internal static bool SendTo(GameObject go, string method, object value)
         {
             bool any = false;
+            if (!go.activeInHierarchy) return false;
             foreach (var c in go._components.ToArray())
             {
                 if (c is not MonoBehaviour || c._destroyed) continue;
@@ -364,6 +366,7 @@ namespace UnityEngine
             ForEachLive("Update");
             Coroutines.RunFrame();
             ForEachLive("LateUpdate");
+            Canvas.LayOut();
             RenderCameras();
             ForEachLive("OnGUI");
             Coroutines.RunEndOfFrame();

@@ -13,8 +13,8 @@ namespace StandIn
         /// Raised at the end of each fixed step, after the physics step, where the physics engine sends its contacts.
         public static event Action FixedStep;
         internal static void EndFixedStep() => FixedStep?.Invoke();
-        /// Frames per simulated second: each RunFrame advances the clocks by 1/FrameRate.
-        public static int FrameRate { get; set; } = 60;
+        /// Frames per simulated second, the game's target frame rate once set, else 60: each RunFrame advances the clocks by 1/FrameRate.
+        public static int FrameRate => Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
 
         static string s_dataPath;
         /// The folder for Application.persistentDataPath: STANDIN_DATA, else ~/.local/share/ballgame-standin.
@@ -50,7 +50,6 @@ namespace StandIn
             Input.Reset();
             Screen._width = 1080; Screen._height = 1920; Screen.sleepTimeout = SleepTimeout.SystemSetting;
             Application.targetFrameRate = -1; Application._quitRequested = false;
-            FrameRate = 60;
             PlayerPrefs.Forget();
             if (clearPrefs && Directory.Exists(PersistentDataPath))
             {

@@ -108,6 +108,7 @@ namespace UnityEngine
     {
         internal Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f);
         internal Vector2 _anchoredPosition = Vector2.zero, _sizeDelta = new Vector2(100f, 100f), _pivot = new Vector2(0.5f, 0.5f);
+        internal Vector2? _laidOut;     // the size at the canvases' last layout
 
         void Drive() => Canvas.DriveRoot(this);
         Rect ParentRect => _parent is RectTransform p ? p.rect : new Rect(0f, 0f, 0f, 0f);

@@ -18,12 +18,14 @@ namespace UnityEngine
         Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
         internal Renderer standInOwner;
 
-        /// <summary>A new material has the main colour (white) and the main texture (none).</summary>
+        /// <summary>A new material has its shader's properties: the main colour (white) and the main texture
+        /// (none), and for Standard the emission colour (black).</summary>
         public Material(Shader shader)
         {
             name = "";
             _colors["_Color"] = Color.white;
             _textures["_MainTex"] = null;
+            if (shader?.name == "Standard") _colors["_EmissionColor"] = Color.black;
         }
 
         public Material(Material source)
@@ -42,7 +44,7 @@ namespace UnityEngine
             set => _offsets["_MainTex"] = value;
         }
 
-        /// <summary>A property exists once the material has it: the main ones from the start, others once set.</summary>
+        /// <summary>A property exists once the material has it: its shader's from the start, others once set.</summary>
         public bool HasProperty(string name) => _colors.ContainsKey(name) || _textures.ContainsKey(name);
         public Color GetColor(string name) => _colors.TryGetValue(name, out var c) ? c : default;
         public void SetColor(string name, Color value) => _colors[name] = value;
