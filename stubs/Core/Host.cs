@@ -50,6 +50,7 @@ namespace StandIn
             Input.Reset();
             Screen._width = 1080; Screen._height = 1920; Screen.sleepTimeout = SleepTimeout.SystemSetting;
             Application.targetFrameRate = -1; Application._quitRequested = false;
+            FixedStep = null;
             PlayerPrefs.Forget();
             if (clearPrefs && Directory.Exists(PersistentDataPath))
             {
