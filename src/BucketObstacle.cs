@@ -53,5 +53,6 @@ public class BucketObstacle : Obstacle {
   /// </summary>
   public override void OnRecycled() {
     transform.localRotation = startRotation;
+    _triggered = false;
   }
 }

@@ -89,7 +89,8 @@ public class GameTests
     [Fact]
     public void TrackIsBuiltFromItsPanelsAndLibrariesRecycledAndJoined()
     {
-        StartGame();
+        Play.Start();
+        foreach (var line in new[] { "Balls", "Choose", "Close", "Play" }) Play.Do(line);   // the README's example line
         var panels = Panels;
         Assert.Equal(20, panels.Length);
         Assert.Equal(new[] { "Start1(Clone)", "Start2(Clone)", "Empty(Clone)" }, panels.Take(3).Select(p => p.name));
@@ -113,11 +114,12 @@ public class GameTests
         Assert.Contains(panels.Skip(3), p => p.GetComponentInChildren<Pickup>());
 
         var firstEmpty = panels[2];
-        Play.Do("roll 9 20");
+        foreach (var line in new[] { "wait 4", "roll 12", "touch Coin", "touch Gem", "hit 40" }) Play.Do(line);
+        Assert.True(firstEmpty.gameObject.activeSelf && firstEmpty.transform.position.x > 40f);   // reused from its pool
+        Play.Do("roll 6 20");
         panels = Panels;
         Assert.Equal(20, panels.Length);
         Assert.DoesNotContain(panels, p => p.name.StartsWith("Start"));
-        Assert.True(firstEmpty.gameObject.activeSelf && firstEmpty.transform.position.x > 40f);   // reused from its pool
         var joiner = panels.First(p => p.name == "Joiner(Clone)");
         int k = Array.IndexOf(panels, joiner);
         Assert.Equal(0, (int)Math.Round(joiner.transform.position.x / 3.04f) % 4);
@@ -127,6 +129,9 @@ public class GameTests
         var blank = panels.First(p => p.isBlank && p.panelAbove && p.panelAbove.transform.position.z != 0f);
         float turn = blank.GetComponentInChildren<LevelPanelGear>().transform.localRotation.eulerAngles.y;
         Assert.Equal(Mathf.Repeat(blank.panelAbove.transform.position.z, 360f), turn, 2);
+
+        Play.Do("wait 10");
+        Assert.Contains("text Bonus: \"10\"\n  text Coins: \"1\"", Play.Screens);     // met past the start panels
     }
 
     [Fact]
@@ -176,6 +181,22 @@ public class GameTests
         Host.RunSeconds(3f);
         Assert.False(Body.isKinematic);
         Assert.False(Player.helpScreen.activeSelf);
+    }
+
+    [Fact]
+    public void ABucketRecycledWhileTippingTipsAgainWhenHandedOutAgain()
+    {
+        StartGame();
+        Play.Do("roll 3");
+        var bucket = Nearest<BucketObstacle>("Bucket", 8f);
+        Play.Do("touch Bucket");
+        while (bucket.gameObject.activeInHierarchy) Play.Do("roll 0.5");          // recycled mid-tip
+        while (!bucket.gameObject.activeInHierarchy || bucket.transform.position.x < Body.position.x + 1f
+               || Track.GetComponentsInChildren<BucketObstacle>().MinBy(b => (b.transform.position - Body.position).sqrMagnitude) != bucket)
+            Play.Do("roll 0.2");                                                 // handed out again, the next one on the way
+        Play.Do("touch Bucket");
+        Play.Do("roll 1.5 4");
+        Assert.Equal(180f, bucket.transform.localRotation.eulerAngles.y, 1);
     }
 
     class Hits : MonoBehaviour { public List<float> forces = new(); void BallCollision(float f) => forces.Add(f); }

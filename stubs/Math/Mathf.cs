@@ -26,20 +26,32 @@ namespace UnityEngine
         public static float Round(float f) => MathF.Round(f, MidpointRounding.ToEven);
     }
 
-    // Seeded by InitState; unseeded it starts from seed 0 after each host reset, so runs repeat.
+    // Xorshift128, seeded by InitState; unseeded it starts from seed 0 after each host reset, so runs repeat.
     public static class Random
     {
-        static System.Random rng = new System.Random(0);
+        static uint x, y, z, w;
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void RegisterReset() => StandIn.Host.OnReset += () => rng = new System.Random(0);
+        internal static void RegisterReset() { InitState(0); StandIn.Host.OnReset += () => InitState(0); }
 
-        public static void InitState(int seed) => rng = new System.Random(seed);
+        public static void InitState(int seed)
+        {
+            x = (uint)seed;
+            y = x * 1812433253u + 1;
+            z = y * 1812433253u + 1;
+            w = z * 1812433253u + 1;
+        }
+        static uint Next()
+        {
+            uint t = x ^ (x << 11);
+            x = y; y = z; z = w;
+            return w = w ^ (w >> 19) ^ t ^ (t >> 8);
+        }
         // From 0 to 1, both ends included.
-        public static float value => (float)(rng.Next(0, (1 << 24) + 1) / (double)(1 << 24));
+        public static float value => (Next() & 0x7FFFFF) / (float)0x7FFFFF;
         // The top is included.
         public static float Range(float min, float max) => min + (max - min) * value;
         // The top is excluded; an empty range gives min.
-        public static int Range(int min, int max) => max > min ? rng.Next(min, max) : min;
+        public static int Range(int min, int max) => max > min ? min + (int)(Next() % (uint)(max - min)) : min;
         public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
             => Color.HSVToRGB(Mathf.Lerp(hueMin, hueMax, value), Mathf.Lerp(saturationMin, saturationMax, value), Mathf.Lerp(valueMin, valueMax, value));
     }
