@@ -79,7 +79,7 @@ public class AchievementManager : MonoBehaviour
 
     public void OnCoinsIncremented(int coins)
     {
-        CheckAchievements(AchievementType.Coins, coins);
+        CheckAchievements(AchievementType.Coins, coins, CumulativeFilter.Cumulative);
     }
 
     public void OnCoinsUpdated(int coins)

@@ -304,9 +304,7 @@ public class BallGameUI : MonoBehaviour {
             LastSceneScreenshot = new Texture2D(width, height, TextureFormat.RGB24, false);
         }
 
-        // The read rectangle is one pixel narrower and shorter than the texture, so the last row
-        // and column keep their old pixels.
-        LastSceneScreenshot.ReadPixels(new Rect(0, 0, width - 1, height - 1), 0, 0);
+        LastSceneScreenshot.ReadPixels(new Rect(0, 0, width, height), 0, 0);
         LastSceneScreenshot.Apply();
     }
 }

@@ -188,10 +188,13 @@ public class ImagFlicker : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 		if(!m_isOn)
 			return;
 
-		// Includes this object, so the pressed color is shown across the whole subtree.
+		// Includes this object, so the pressed color is shown across the whole subtree; children
+		// switched off on their own keep their off color.
 		ImagFlicker[] flickers = GetComponentsInChildren<ImagFlicker>();
 		foreach(ImagFlicker imag in flickers)
 		{
+			if(!imag.m_isOn)
+				continue;
 			imag.stopFlicker();
 			imag.setColor(m_template.m_mouseDownColor);
 		}
@@ -210,7 +213,8 @@ public class ImagFlicker : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 		
 		ImagFlicker[] flickers = GetComponentsInChildren<ImagFlicker>();
 		foreach(ImagFlicker imag in flickers)
-			imag.startFlicker();
+			if(imag.m_isOn)
+				imag.startFlicker();
 
 		IPointerUpHandler handler = gameObject.transform.parent.GetComponentInParent<IPointerUpHandler>();
 		if(handler!=null)

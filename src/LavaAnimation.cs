@@ -13,7 +13,7 @@ public class LavaAnimation : MonoBehaviour
     public float maxCycle = 1f;
 
 
-    Color normalSmokeMin, normalSmokeMax;
+    ParticleSystem.MinMaxGradient normalSmoke;
     [Header("Smoke Settings")]
     public Color hitSmokeMin = Color.black;
     public Color hitSmokeMax = Color.black;
@@ -35,8 +35,7 @@ public class LavaAnimation : MonoBehaviour
         ParticleSystem smoke = GetComponentInChildren<ParticleSystem>();
         if (smoke != null)
         {
-            normalSmokeMin = smoke.main.startColor.colorMin;
-            normalSmokeMax = smoke.main.startColor.colorMax;
+            normalSmoke = smoke.main.startColor;
         }
     }
 
@@ -95,7 +94,7 @@ public class LavaAnimation : MonoBehaviour
             // captured in Start.
             main.startColor = new ParticleSystem.MinMaxGradient(hitSmokeMin, hitSmokeMax);
             yield return new WaitForSeconds(hitSmokeTime);
-            main.startColor = new ParticleSystem.MinMaxGradient(normalSmokeMin, normalSmokeMax);
+            main.startColor = normalSmoke;
         }
     }
 }

@@ -32,6 +32,11 @@ public class MultiShader : MonoBehaviour
         GfxChanged();
 	}
 
+    private void OnDestroy()
+    {
+        IxdaBex.Common.Preferences.get(IxdaBex.Common.Preferences.Key.Graphics).OnChanged.RemoveListener(GfxChanged);
+    }
+
     void GfxChanged()
     {
         _renderer.sharedMaterial = GetMaterialForLevel(QualitySettings.currentLevel);

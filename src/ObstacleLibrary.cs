@@ -42,8 +42,10 @@ public class ObstacleLibrary : ScriptableObject {
   public Obstacle GetObstacle(Transform parent, Vector3 position, Obstacle.Type type, int level) {
     Obstacle o = null;
     Obstacle[] lib = GetLibraryForType(type);
-    // Rerolls until the pick meets minLevel and its dropRate; if nothing qualifies this never
-    // ends.
+    // Rerolls until the pick meets minLevel and its dropRate; null when nothing can qualify.
+    if (!System.Array.Exists(lib, x => level >= x.minLevel && x.dropRate > 0f)) {
+      return null;
+    }
     while (o == null) {
       o = lib[Random.Range(0, lib.Length)];
       if (level < o.minLevel) {

@@ -32,8 +32,10 @@ public class PickupLibrary : ScriptableObject {
   public IxdaBex.Pickup GetPickup(Transform parent, Vector3 position, int level) {
     IxdaBex.Pickup[] lib = GetLibrary();
     IxdaBex.Pickup o = null;
-    // Rerolls until the pick meets minLevel and its dropRate; if nothing qualifies this never
-    // ends.
+    // Rerolls until the pick meets minLevel and its dropRate; null when nothing can qualify.
+    if (!System.Array.Exists(lib, x => level >= x.minLevel && x.dropRate > 0f)) {
+      return null;
+    }
     while (o == null) {
       o = lib[Random.Range(0, lib.Length)];
       if (level < o.minLevel) {

@@ -32,6 +32,11 @@ public class ScreenshotCamera : MonoBehaviour
 		BallGameState.instance.OnGameStarted.AddListener(RenderToTexture);
 	}
 
+	void OnDestroy()
+	{
+		texture.Release();
+	}
+
 	public void RenderToTexture()
 	{
 		StartCoroutine(renderToTexture());

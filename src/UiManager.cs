@@ -143,7 +143,15 @@ public class UiManager : MonoBehaviour
             if (def.ReferenceCount <= 0)
             {
                 def.ReferenceCount = 0;
-                UiManager.get().StartCoroutine(UiManager.get().DialogCloseEffect(def.instance as UiPanel));
+                // A screen still loading closes once it has loaded, unless it is held again by then.
+                if (def.IsLoaded)
+                {
+                    UiManager.get().StartCoroutine(UiManager.get().DialogCloseEffect(def.instance as UiPanel));
+                }
+                else
+                {
+                    def.OnLoaded.AddListener(() => { if (def.ReferenceCount <= 0) decrementUiReference(panelName); });
+                }
             }
         }
     }
@@ -458,7 +466,7 @@ public class UiManager : MonoBehaviour
         img.color = fromColor;
         img.enabled = true;
 
-        while (Time.unscaledTime <= endTime)
+        while (Time.unscaledTime < endTime)
         {
             // Progress is elapsed time over transition time, e.g. 0.15 s into a 0.3 s transition
             // gives the halfway colour.

@@ -89,7 +89,7 @@ public class UiResourceDef
             go.SetActive(false);
         }
 
-        Scene tempScene = new Scene();
+        Scene tempScene = scene;
 
         if (instance != null)
         {
@@ -110,6 +110,12 @@ public class UiResourceDef
             LoadCoroutine = null;
             UiManager.OnOpenPanel(instance as UiPanel);
             OnLoaded.Invoke();
+        }
+        else
+        {
+            // A scene with no UiPanel leaves the screen unloaded, so a later Load tries again.
+            IsLoading = false;
+            LoadCoroutine = null;
         }
         // The instance was moved out before this, so unloading the loaded scene leaves it intact.
         SceneManager.UnloadSceneAsync(tempScene);

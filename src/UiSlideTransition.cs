@@ -92,16 +92,18 @@ public class UiSlideTransition : PanelTransition
 
 		panel.restoreTransform();
 		Vector3 startPosition = rt.localPosition;
+		// One direction for the padding and the slide, so a Random direction is rolled only once.
+		var inVector = inDirectionVector(Vector2.one);
 		if (edgeBased)
 		{
 			// Half of the resolution difference is removed so the panel starts at the visible
 			// screen edge, not at the edge of the reference canvas.
 			var paddingVector = ((UiManager.get().uiResolution - UiManager.get().ActualResolution) / 2);
-			startPosition -= inDirectionVector(paddingVector);
+			startPosition -= Vector3.Scale(inVector, paddingVector);
 		}
 		var endPosition = startPosition;
 		// With bounce on, the panel starts 10% farther out.
-		startPosition += inDirectionVector(slideVector(panel)) * (bounce ? 1.1f : 1.0f);
+		startPosition += Vector3.Scale(inVector, slideVector(panel)) * (bounce ? 1.1f : 1.0f);
 
 		// The panel is hidden during startDelay so it is not seen before it slides in.
 		rt.gameObject.SetActive(false);

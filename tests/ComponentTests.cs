@@ -135,6 +135,10 @@ public class ComponentTests
         Near(0, worldBody.velocity.x, 1e-4f);
         Near(2.2f, localBody.velocity.x, 0.1f);
         Assert.Equal(4, counter.n);
+        counter.gameObject.SetActive(false);
+        counter.gameObject.SetActive(true);                             // fires again a period after it is back
+        Host.RunSeconds(0.6f);
+        Assert.Equal(5, counter.n);
 
         // Rotation per second, unscaled only when asked.
         var spun = Make("Spun", null, g => { var r = g.AddComponent<Rotator>(); r.m_rotatePerSec = new Vector3(0, 90, 0); r.ignoreTimeScale = true; }).transform;
@@ -368,6 +372,8 @@ public class ComponentTests
         raster.setText("2");
         Assert.Equal(new[] { true, false }, glyphs.Select(g => g.gameObject.activeSelf));
         Assert.Equal(new Vector2(37.5f, 50), glyphs[0].rectTransform.sizeDelta);
+        raster.setText("1x");                                          // the second image shows no stale 2
+        Assert.Equal(new[] { true, false }, glyphs.Select(g => g.gameObject.activeSelf));
     }
 
     [Fact]

@@ -79,6 +79,8 @@ public class DialogTests
         Assert.Equal(1f, Time.timeScale);
         util.pauseScreen = null;                                        // no pause screen: escape loads scene 0
         Host.PressKey(KeyCode.Escape);
+        Host.RunFrames(2);
+        Assert.True(fade.gameObject.activeSelf);                        // fading to black again
         bool loaded = false;
         for (int i = 0; i < 90; i++) { Host.RunFrame(); loaded |= Host.FindByName("GameLoader"); }
         Assert.True(loaded);
@@ -118,6 +120,21 @@ public class DialogTests
         Host.RunSeconds(1f);
         Assert.False(settings.gameObject.activeSelf);
 
+        Host.SetScreen(1080, 2400);                                     // 240 beyond the reference at top and bottom
+        var slide = settings.GetComponent<UiSlideTransition>();
+        (slide.edgeBased, slide.inDirection) = (true, UiSlideTransition.Direction.Random);
+        for (int i = 0; i < 4; i++)
+        {
+            Host.Tap("Settings");
+            Host.RunFrames(3);
+            var from = settings.localPosition;
+            Host.RunSeconds(1f);
+            var d = from - settings.localPosition;                      // rests at the screen's edge on the side it came from
+            Assert.Equal(Math.Abs(d.y) > Math.Abs(d.x) ? Math.Sign(d.y) * 240f : 0f, settings.localPosition.y, 1);
+            Play.Tap("Close");
+        }
+        Host.SetScreen(1080, 1920);
+
         PromptPanel.Open("Restore", "Restore", PromptPanel.Buttons.Prompt, null, null);   // fades in (reversed)
         Host.RunFrames(8);
         var promptImage = Screen("PromptDialog").GetComponent<Image>();
@@ -154,6 +171,10 @@ public class DialogTests
         Host.RunFrames(2);
         Assert.False(bar.gameObject.activeSelf);
         Assert.Equal(0, UiResources.instance.Get("AchievementBar").ReferenceCount);
+        UiManager.incrementUiReference("GetCoinsDialog");               // let go before its scene has loaded
+        UiManager.decrementUiReference("GetCoinsDialog");
+        Host.RunSeconds(1f);
+        Assert.False(Screen("GetCoinsDialog").activeSelf);
     }
 
     [Fact]

@@ -132,6 +132,13 @@ public class GameTests
 
         Play.Do("wait 10");
         Assert.Contains("text Bonus: \"10\"\n  text Coins: \"1\"", Play.Screens);     // met past the start panels
+
+        Track.panelPrefabs.RemoveRange(1, 2);                    // one random panel
+        Play.Tap("Retry");
+        Assert.Equal(20, Panels.Length);
+        Assert.All(Panels.Skip(3).Where(p => !p.isBlank && p.name != "Joiner(Clone)"), p => Assert.Equal("PanelA(Clone)", p.name));
+        Assert.Null(Host.MakeAsset<ObstacleLibrary>(l => l.obstacles = new Obstacle[0]).GetObstacle(null, Vector3.zero, Obstacle.Type.Large, 0));
+        Assert.Null(Host.MakeAsset<PickupLibrary>(l => l.pickups = new Pickup[0]).GetPickup(null, Vector3.zero, 0));
     }
 
     [Fact]
@@ -163,6 +170,10 @@ public class GameTests
         Assert.True(blank.panelAbove.GetComponent<Rigidbody>().velocity.z > 0.5f);
         Assert.Equal(Vector3.zero, blank.GetComponent<Rigidbody>().velocity);
         Drag(blank.transform.position + new Vector3(0.5f, 0f, 0f), -100);
+        Assert.True(blank.panelBelow.GetComponent<Rigidbody>().velocity.z > 0.5f);
+        blank.panelBelow.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        blank.panelAbove = null;                                 // nothing above: its side drags the panel below
+        Drag(blank.transform.position - new Vector3(0.5f, 0f, 0f), -100);
         Assert.True(blank.panelBelow.GetComponent<Rigidbody>().velocity.z > 0.5f);
 
         Play.Tap("Pause");
@@ -235,6 +246,14 @@ public class GameTests
         Play.Do("touch SpeedZone");                              // entered, then a push in each of 5 fixed steps, the last due next
         Assert.Equal(before + 4 * 10f / 1.5f * Time.fixedDeltaTime, Body.velocity.x, 2);
         Assert.Equal(Mathf.Repeat(10f * Time.time * 0.02f, 1f), zone.GetComponent<MeshRenderer>().sharedMaterial.mainTextureOffset.y, 3);
+        var part = new GameObject("Part", typeof(SphereCollider));     // a collider of the ball's compound body
+        part.transform.SetParent(Player.transform, false);
+        Host.RunFrame();                                         // the push still due
+        before = Body.velocity.x;
+        Host.Trigger(part.GetComponent<Collider>(), zone.GetComponent<Collider>(), true);
+        Host.RunFrame();
+        Assert.Equal(before + 10f / 1.5f * Time.fixedDeltaTime, Body.velocity.x, 2);
+        UnityEngine.Object.Destroy(part);
 
         var bucket = Nearest<BucketObstacle>("Bucket", 8f);
         int sounds = Host.Sounds.Count(s => s.Source == bucket.GetComponent<AudioSource>());

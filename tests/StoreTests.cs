@@ -19,7 +19,9 @@ public class StoreTests
     {
         Play.Start();
         SavedData.IncrementCoins(1000);                       // 250 seeded + 1000
-        Play.Tap("Balls");
+        Assert.True(Host.Tap("Balls"));
+        Host.RunFrames(4);
+        Play.Tap("Right");                                    // still loading the balls: ignored
         var picker = Host.FindByName("BallPicker").GetComponent<BallPicker>();
         void Front(int i, string name, string price)
         {

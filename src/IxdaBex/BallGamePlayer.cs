@@ -340,11 +340,12 @@ namespace IxdaBex
                         )
                     {
                         this.isAlive = false;
+                        // Stopped first, so that the sound a demo reset starts keeps playing.
+                        this.ballSound.Stop();
                         if (!this.IsDemoMode)
                             StartCoroutine(endGameSequence());
                         else
                             ResetGame();
-                        this.ballSound.Stop();
                         justDied = true;
                     }
 

@@ -34,7 +34,7 @@ namespace IxdaBex {
 
         public Ball SelectedBall { get { return ballLibrary.Get(startBall); } }
 
-        public bool IsLoaded { get { return instances != null; } }
+        public bool IsLoaded { get { return instances != null && instances[numBalls - 1] != null; } }
 
         void Start() {
             startBall = ballLibrary.CurrentBallIndex;
@@ -90,6 +90,10 @@ namespace IxdaBex {
             
 
             StartCoroutine(loadBalls());
+        }
+
+        private void OnDestroy() {
+            Common.Preferences.get(Common.Preferences.Key.Graphics).OnChanged.RemoveListener(GfxChanged);
         }
 
         private void OnDlgClose() {
@@ -159,8 +163,8 @@ namespace IxdaBex {
         public Ball CurrentBall { get { return ballLibrary.Get(startBall); } }
 
         public void pickRight() {
-            // Input is ignored while a move animation is still running.
-            if (_isMoving) return;
+            // Input is ignored while a move animation is still running or the balls are still loading.
+            if (_isMoving || !IsLoaded) return;
 
             // Mathf.Repeat wraps the index; with 5 balls, going down from 0 gives 4.
             startBall = (int) Mathf.Repeat(--startBall, ballLibrary.NumBalls);
@@ -169,7 +173,7 @@ namespace IxdaBex {
         }
 
         public void pickLeft() {
-            if (_isMoving) return;
+            if (_isMoving || !IsLoaded) return;
 
             startBall = (int) Mathf.Repeat(++startBall, ballLibrary.NumBalls);
 

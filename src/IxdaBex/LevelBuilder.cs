@@ -123,7 +123,7 @@ namespace IxdaBex {
             continue;
           }
         }
-        prefab = prefabLevelPanel.gameObject;
+        prefab = panelPrefabs [prefabIndex].gameObject;
       }
 
       LevelPanel panel = prefab.RetreiveFromPool(transform).GetComponent<LevelPanel> (); 

@@ -71,19 +71,25 @@ namespace IxdaBex {
       foreach (float f in smallObstaclePositions) {
         // Position uses -f on x, unlike the gizmos which draw on z.
         _obstacles[obstacleIndex] = obstacles.GetObstacle(transform, new Vector3(-f, 1, 0), Obstacle.Type.Small, level);
-        ++obstacleIndex;
+        if (_obstacles[obstacleIndex] != null) {
+          ++obstacleIndex;
+        }
         yield return 0;
       }
       foreach (float f in largeObstaclePositions) {
         _obstacles[obstacleIndex] = obstacles.GetObstacle(transform, new Vector3(-f, 1, 0), Obstacle.Type.Large, level);
-        ++obstacleIndex;
+        if (_obstacles[obstacleIndex] != null) {
+          ++obstacleIndex;
+        }
         yield return 0;
       }
       int pickupIndex = 0;
       foreach (float f in gapPositions) {
         if (Random.Range(0, 3) == 0) {
           _pickups[pickupIndex] = pickups.GetPickup(transform, new Vector3(-f, 2, 0), level);
-          ++pickupIndex;
+          if (_pickups[pickupIndex] != null) {
+            ++pickupIndex;
+          }
           yield return 0;
         }
       }
@@ -207,7 +213,7 @@ namespace IxdaBex {
       lastMouseDownLocalPos = transform.InverseTransformPoint(lastMouseDownWorldPos);
       // A press on a blank panel drags the panel above or below it, chosen by which half was hit.
       if (isBlank) {
-        panelCurrent = panelAbove;
+        panelCurrent = panelAbove != null ? panelAbove : panelBelow;
         if (lastMouseDownLocalPos.z <= 0 && panelAbove != null) {
           panelCurrent = panelAbove;
         } else {

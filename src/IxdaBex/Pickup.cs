@@ -29,8 +29,8 @@ namespace IxdaBex {
       while (Time.time < startTime + time) {
         yield return null;
         Vector3 worldPos = Camera.main.ScreenToWorldPoint(screenCoords);
-        // The lerp factor grows with elapsed time multiplied by time, not divided by it.
-        transform.position = Vector3.Lerp(transform.position, worldPos, (Time.time - startTime) * time);
+        // The lerp factor grows with the share of time elapsed.
+        transform.position = Vector3.Lerp(transform.position, worldPos, (Time.time - startTime) / time);
       }
       gameObject.SetActive(false);
       // Moves the pickup back to its start so a pooled copy is ready for reuse.

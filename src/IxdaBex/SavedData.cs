@@ -343,6 +343,7 @@ namespace IxdaBex{
         // Sets the increment so the coin counter animates and picks a sound for the cloud-applied
         // change; an unparsable value counts as 0.
         LastCoinsIncrement = newInt - oldInt;
+        LastCoinsSilent = false;
         OnCoinsUpdated.Invoke();
       }
       else if (key.StartsWith(ACHIEVEMENT_KEY)) {

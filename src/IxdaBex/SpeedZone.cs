@@ -32,7 +32,7 @@ namespace IxdaBex
         void OnTriggerStay(Collider other)
         {
             // Force is applied on every stay callback, so a longer stay means a larger push.
-            other.GetComponent<Rigidbody>().AddForce(this.direction);
+            other.attachedRigidbody.AddForce(this.direction);
 
         }
     }

@@ -62,6 +62,8 @@ namespace UnityEngine
 
         public PhysicMaterial sharedMaterial { get; set; }
         public bool isTrigger { get; set; }
+        /// The body the collider moves with: its own or the nearest one above it.
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         /// The world-space box around the collider.
         public Bounds bounds
         {

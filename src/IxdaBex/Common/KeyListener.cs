@@ -8,10 +8,9 @@ namespace IxdaBex.Common
         public bool escapeToQuit = false;
 
         /// <summary>
-        /// OnGUI can run several times per frame; each call within the key-down frame sees the
-        /// press.
+        /// Checked once a frame, so one press quits once.
         /// </summary>
-        private void OnGUI()
+        private void Update()
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {

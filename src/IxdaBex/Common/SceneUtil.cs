@@ -409,6 +409,7 @@ namespace IxdaBex.Common
             AudioListener.volume = adjustedVolume();
             if (fadeOutImage != null)
             {
+                fadeOutImage.gameObject.SetActive(true);
                 fadeOutImage.color = new Color(
                     fadeOutImage.color.r,
                     fadeOutImage.color.g,

@@ -12,8 +12,10 @@ namespace IxdaBex.Common
         public Action m_action;
         public float m_seconds;
 
-        void Start()
+        void OnEnable()
         {
+            // Deactivating stops the chain; it starts again, from a full period, when reactivated.
+            StopAllCoroutines();
             StartCoroutine(triggerAction());
         }
 

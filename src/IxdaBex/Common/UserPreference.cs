@@ -14,6 +14,7 @@ namespace IxdaBex.Common
     {
         public Preferences.Key key;
         private Preferences.Type type;
+        private bool listening;
 
         private void OnEnable()
         {
@@ -22,9 +23,8 @@ namespace IxdaBex.Common
             {
                 Toggle t = GetComponent<Toggle>();
                 t.isOn = Preferences.getPreferenceValue<bool>(key);
-                // Listeners are added on every enable and never removed, so re-enabling stacks
-                // duplicate handlers.
-                t.onValueChanged.AddListener((bool value) => { Preferences.setPreferenceValue(key, value); });
+                // Values are shown on every enable; the listener is added on the first one only.
+                if (!listening) t.onValueChanged.AddListener((bool value) => { Preferences.setPreferenceValue(key, value); });
             }
             else
             if (type == Preferences.Type.Enum)
@@ -43,14 +43,14 @@ namespace IxdaBex.Common
                     }
                     d.options = list;
                     d.value = Preferences.getPreferenceValue<int>(key);
-                    d.onValueChanged.AddListener((int value) => { Preferences.setPreferenceValue(key, value); });
+                    if (!listening) d.onValueChanged.AddListener((int value) => { Preferences.setPreferenceValue(key, value); });
                 }
                 if (td)
                 {
                     // The TMP dropdown keeps options set in the editor; they must be ordered like
                     // the enum.
                     td.value = Preferences.getPreferenceValue<int>(key);
-                    td.onValueChanged.AddListener((int value) => { Preferences.setPreferenceValue(key, value); });
+                    if (!listening) td.onValueChanged.AddListener((int value) => { Preferences.setPreferenceValue(key, value); });
                 }
             }
             else
@@ -62,7 +62,7 @@ namespace IxdaBex.Common
                 s.maxValue = (int)Preferences.getPreferenceMaxValue(key);
                 s.value = Preferences.getPreferenceValue<int>(key);
                 // The slider reports float; wholeNumbers keeps it integral before the cast.
-                s.onValueChanged.AddListener((float value) => { Preferences.setPreferenceValue(key, (int)value); });
+                if (!listening) s.onValueChanged.AddListener((float value) => { Preferences.setPreferenceValue(key, (int)value); });
             }
             else
             if (type == Preferences.Type.Float)
@@ -72,8 +72,9 @@ namespace IxdaBex.Common
                 s.minValue = Preferences.getPreferenceMinValue(key);
                 s.maxValue = Preferences.getPreferenceMaxValue(key);
                 s.value = Preferences.getPreferenceValue<float>(key);
-                s.onValueChanged.AddListener((float value) => { Preferences.setPreferenceValue(key, value); });
+                if (!listening) s.onValueChanged.AddListener((float value) => { Preferences.setPreferenceValue(key, value); });
             }
+            listening = true;
         }
     }
 }

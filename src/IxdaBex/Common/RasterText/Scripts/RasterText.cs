@@ -114,10 +114,11 @@ namespace IxdaBex.Common.RasterText.Scripts
 			}
 
 
-			// Hides pooled images beyond the text length so shorter text leaves nothing behind.
+			// Hides every pooled image this text does not use, so shorter text or a character with
+			// no glyph leaves nothing behind.
 			for(int i = 0; i < images.Count; ++i)
 			{
-				images[i].gameObject.SetActive(i < count);
+				images[i].gameObject.SetActive(System.Array.IndexOf(items, images[i]) >= 0);
 			}
 		}
 	}
