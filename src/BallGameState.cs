@@ -86,7 +86,7 @@ public class BallGameState : MonoBehaviour
         set
         {
             if (this.DemoMode)
-            {   // Don't record dino stats
+            {   // Don't record demo stats
                 return;
             }
             // Fires the change first and then the new total, before the field is stored.
@@ -105,7 +105,7 @@ public class BallGameState : MonoBehaviour
         set
         {
             if (this.DemoMode)
-            {   // Don't record dino stats
+            {   // Don't record demo stats
                 return;
             }
             // Distance and bonus changes both feed GamePoints by their difference, so points are
@@ -125,7 +125,7 @@ public class BallGameState : MonoBehaviour
         set
         {
             if (this.DemoMode)
-            {   // Don't record dino stats
+            {   // Don't record demo stats
                 return;
             }
             var diff = value - this._gameBonusPoints;
@@ -143,7 +143,7 @@ public class BallGameState : MonoBehaviour
         private set
         {
             if (this.DemoMode)
-            {   // Don't record dino stats
+            {   // Don't record demo stats
                 return;
             }
             // A zero write skips the increment event but still reports the total and the time

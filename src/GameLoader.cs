@@ -28,14 +28,14 @@ public class GameLoader : MonoBehaviour {
         Debug.Log("Loading...");
 		if (!scenesLoaded) {
             Debug.Log("Scenes not loaded...");
-			int complete = 0;
+			int loading = 0;
 			foreach(AsyncOperation task in tasks) {
 				// Async loads with activation held stop at 0.9 progress, so below 0.9 means still
 				// loading.
-				if (task.progress < 0.9f) complete++;
+				if (task.progress < 0.9f) loading++;
 			}
 
-			if (complete == 0) scenesLoaded = true;
+			if (loading == 0) scenesLoaded = true;
 		}
 
 		if (scenesLoaded && !scenesInitialised) {

@@ -9,7 +9,7 @@ public class MeshAnimator : MonoBehaviour
 
     float _nextTime;
     int _currentIndex;
-    float _changeMs;
+    float _changeSeconds;
 
     // Use this for initialization
     void Start()
@@ -18,8 +18,8 @@ public class MeshAnimator : MonoBehaviour
         m_rot = m_mf.transform.rotation;
         // Seconds per mesh; e.g. 4 meshes per second change every 0.25 s. Zero gives infinity and
         // the mesh never changes.
-        _changeMs = 1f / m_meshPerSec;
-        _nextTime = Time.time + _changeMs;
+        _changeSeconds = 1f / m_meshPerSec;
+        _nextTime = Time.time + _changeSeconds;
     }
 
     void FixedUpdate()
@@ -36,7 +36,7 @@ public class MeshAnimator : MonoBehaviour
         {
             // Adds to the scheduled time rather than the current time, so frame jitter does not
             // accumulate; after a stall it advances at most one mesh per frame.
-            _nextTime += _changeMs;
+            _nextTime += _changeSeconds;
             _currentIndex++;
             if (_currentIndex >= m_meshes.Length)
             {

@@ -15,12 +15,12 @@ public class MeshGenerator : MonoBehaviour
     public bool generateUvs = true;
     public bool generateNormals = true;
 
-    List<Vector3> v = new List<Vector3>();
-    List<Vector3> n = new List<Vector3>();
-    List<Vector4> tan = new List<Vector4>();
+    List<Vector3> vertices = new List<Vector3>();
+    List<Vector3> normals = new List<Vector3>();
+    List<Vector4> tangents = new List<Vector4>();
     List<Vector2> uv = new List<Vector2>();
     List<Vector2> uv2 = new List<Vector2>();
-    List<int> t = new List<int>();
+    List<int> triangles = new List<int>();
 
     public string assetName = "Assets/cube.asset";
 
@@ -48,8 +48,8 @@ public class MeshGenerator : MonoBehaviour
         createFace(Vector3.forward, Vector3.down, Vector3.right);
         createFace(Vector3.back, Vector3.up, Vector3.right);
 
-        m.vertices = v.ToArray();
-        m.triangles = t.ToArray();
+        m.vertices = vertices.ToArray();
+        m.triangles = triangles.ToArray();
         // The clamped uv2 set is what goes into the mesh; the plain uv set, normals and tangents
         // built per vertex are never assigned.
         m.uv = uv2.ToArray();
@@ -73,48 +73,48 @@ public class MeshGenerator : MonoBehaviour
         Vector3 normal = offset;
         // Segment count along an axis is read by scaling the unit axis with segments, so segments
         // should hold whole numbers.
-        int zSegments = (int)Math.Round(Vector3.Scale(yAxis, segments).magnitude);
+        int ySegments = (int)Math.Round(Vector3.Scale(yAxis, segments).magnitude);
         int xSegments = (int)Math.Round(Vector3.Scale(xAxis, segments).magnitude);
         Vector3 xOffset = Vector3.Scale(xAxis, size);
-        Vector3 zOffset = Vector3.Scale(yAxis, size);
+        Vector3 yOffset = Vector3.Scale(yAxis, size);
         float xScale = Vector3.Scale(xAxis, segmentSize).magnitude;
-        float zScale = Vector3.Scale(yAxis, segmentSize).magnitude;
+        float yScale = Vector3.Scale(yAxis, segmentSize).magnitude;
 
         // Starting half a size back along both in-plane axes centres the face grid on the face
         // centre.
         xOffset *= -.5f;
-        zOffset *= -.5f;
+        yOffset *= -.5f;
 
         // Moves the face to half the box size out along its normal; for size 1 the left face sits
         // at x = -0.5.
         offset.Scale(size);
         offset *= .5f;
-        offset += xOffset + zOffset;
+        offset += xOffset + yOffset;
 
         Debug.Log(offset.ToString());
         Debug.Log("xScale: " + xScale);
-        Debug.Log("yScale: " + zScale);
+        Debug.Log("yScale: " + yScale);
 
         // Indices of this face start after every vertex already added by earlier faces.
-        int triangleOffset = v.Count;
+        int triangleOffset = vertices.Count;
         Vector4 tangent = xAxis.normalized;
         tangent.w = 1;
         int vCount = 0;
-        for (int z = 0; z <= zSegments; z++)
+        for (int y = 0; y <= ySegments; y++)
         {
             for (int x = 0; x <= xSegments; x++)
             {
                 Debug.Log("x: " + (xAxis * xScale * x).ToString());
-                Debug.Log("y: " + (yAxis * zScale * z).ToString());
-                Vector3 vector = xAxis * xScale * x + yAxis * zScale * z + offset;
-                Debug.Log("x: " + x + ", y: " + z + ": " + vector.ToString());
-                v.Add(vector);
-                n.Add(normal);
-                tan.Add(tangent);
+                Debug.Log("y: " + (yAxis * yScale * y).ToString());
+                Vector3 vector = xAxis * xScale * x + yAxis * yScale * y + offset;
+                Debug.Log("x: " + x + ", y: " + y + ": " + vector.ToString());
+                vertices.Add(vector);
+                normals.Add(normal);
+                tangents.Add(tangent);
 
                 // A zero segment count divides by zero here and yields NaN uvs.
                 float uvX = (float)x / xSegments;
-                float uvY = (float)z / zSegments;
+                float uvY = (float)y / ySegments;
                 uv.Add(new Vector2(uvX, uvY));
 
                 // Interior coordinates collapse to 0.5 so only the outer tenth of each edge keeps
@@ -134,10 +134,10 @@ public class MeshGenerator : MonoBehaviour
         }
 
         // Six indices, two triangles, per grid cell.
-        int[] tris = new int[xSegments * zSegments * 6];
+        int[] tris = new int[xSegments * ySegments * 6];
         int tIndex = 0;
         int triangleIndex = triangleOffset;
-        for (int y = 0; y < zSegments; y++)
+        for (int y = 0; y < ySegments; y++)
         {
             for (int x = 0; x < xSegments; x++)
             {
@@ -155,6 +155,6 @@ public class MeshGenerator : MonoBehaviour
             // base on the next row.
             triangleIndex++;
         }
-        t.AddRange(tris);
+        triangles.AddRange(tris);
     }
 }

@@ -24,9 +24,9 @@ public abstract class ShareService : MonoBehaviour {
 
     protected abstract void DoShareStory(ShareStory story);
 
-    public void ShareInvite(ShareInvitation story)
+    public void ShareInvite(ShareInvitation invite)
     {
-        DoShareInvite(story);
+        DoShareInvite(invite);
     }
 
     protected abstract void DoShareInvite(ShareInvitation invite);

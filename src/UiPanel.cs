@@ -24,10 +24,10 @@ public class UiPanel : UiResource
         {
             return;
         }
-        PanelTransition[] panels = GetComponentsInChildren<PanelTransition>();
-        foreach (PanelTransition panel in panels)
+        PanelTransition[] transitions = GetComponentsInChildren<PanelTransition>();
+        foreach (PanelTransition transition in transitions)
         {
-            StartCoroutine(panel.OnPanelClosing(panel.GetComponent<UiPanel>()));
+            StartCoroutine(transition.OnPanelClosing(transition.GetComponent<UiPanel>()));
         }
         StartCoroutine(Sleep());
     }

@@ -61,31 +61,31 @@ public class UiResources : MonoBehaviour, IGameLoaderCondition
     /// </summary>
     public UiResourceDef Get(string name)
     {
-        UiResourceDef panel = null;
-        resources.TryGetValue(name, out panel);
-        return panel;
+        UiResourceDef def = null;
+        resources.TryGetValue(name, out def);
+        return def;
     }
 
     public UiResourceDef Load(string name, GameObject parent, bool async = false)
     {
-        UiResourceDef panel = null;
-        if (resources.TryGetValue(name, out panel))
+        UiResourceDef def = null;
+        if (resources.TryGetValue(name, out def))
         {
             Debug.Log(name + " found");
             // A known screen is reopened only when it is inactive; an active one is returned
             // untouched.
-            if (panel.instance && !panel.instance.isActiveAndEnabled)
+            if (def.instance && !def.instance.isActiveAndEnabled)
             {
-                panel.Load(parent, async, 0f);
+                def.Load(parent, async, 0f);
             }
         } else
         {
             Debug.Log(name + " NOT found");
-            panel = new UiResourceDef();
-            panel.name = name;
-            resources[name] = panel;
-            panel.Load(parent, async, 0f);
+            def = new UiResourceDef();
+            def.name = name;
+            resources[name] = def;
+            def.Load(parent, async, 0f);
         }
-        return panel;
+        return def;
     }
 }

@@ -70,15 +70,15 @@ public class UiSlideTransition : PanelTransition
 	{
 		if (edgeBased)
 		{
-			var x = panel.GetComponent<RectTransform>();
+			var rt = panel.GetComponent<RectTransform>();
 			// In edge-based mode the slide distance is the panel size minus the padding between
 			// the reference UI resolution and the actual resolution.
-			return x.sizeDelta - (UiManager.get().uiResolution - UiManager.get().ActualResolution);
+			return rt.sizeDelta - (UiManager.get().uiResolution - UiManager.get().ActualResolution);
 		}
 		else
 		{
-			var x = panel.GetComponentInParent<CanvasScaler>().GetComponent<RectTransform>();
-			return x.sizeDelta;
+			var rt = panel.GetComponentInParent<CanvasScaler>().GetComponent<RectTransform>();
+			return rt.sizeDelta;
 		}
 	}
 

@@ -27,9 +27,9 @@ public class Wobbler : MonoBehaviour
 
 	private void Update()
 	{
-        var position = ignoreTimeScale ? Time.unscaledTime : Time.time;
+        var now = ignoreTimeScale ? Time.unscaledTime : Time.time;
         // Driven by absolute time, so every Wobbler with the same settings moves in step.
-        var time = position % totalSequenceTime;
+        var time = now % totalSequenceTime;
         if (time < transitionTime)
         {
             transform.localRotation = Quaternion.Lerp(from, to, time / transitionTime);

@@ -22,8 +22,8 @@ namespace IxdaBex
             get { 
                 // Price key depends only on the tier number, e.g. Tier2 reads
                 // "ball-cost-coins-tier2", falling back to 1000 coins.
-                string text = string.Format("ball-cost-coins-tier{0}", (int)ballTier);
-                return RemoteSettings.GetInt(text, 1000);
+                string key = string.Format("ball-cost-coins-tier{0}", (int)ballTier);
+                return RemoteSettings.GetInt(key, 1000);
             }
         }
         public string Name => LocalisationManager.get().GetLocalisedValue(ballKey);

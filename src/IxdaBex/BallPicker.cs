@@ -246,9 +246,9 @@ namespace IxdaBex {
             for (var b = 0; b < numBalls; b++) {
                 instances[b].transform.localPosition = getPosition(endAngles[b]);
                 instances[b].transform.localScale = Vector3.one * (1f + instances[b].transform.localPosition.y);
-                var c = b == startBall;
-                instances[b].GetComponent<Common.Rotator>().enabled = c;
-                if (!c) instances[b].transform.rotation = Quaternion.Euler(0, 0, 30);
+                var isCurrent = b == startBall;
+                instances[b].GetComponent<Common.Rotator>().enabled = isCurrent;
+                if (!isCurrent) instances[b].transform.rotation = Quaternion.Euler(0, 0, 30);
             }
 
             _isMoving = false;

@@ -12,10 +12,10 @@ namespace IxdaBex {
     /// Spawns a floating score marker, unparents it so it stays in place, then hides the pickup.
     /// </summary>
     private void OnTriggerEnter(Collider other) {
-      PickupSignal pickup = signalObject.RetreiveFromPool(transform).GetComponent<PickupSignal>();
-      pickup.transform.position = transform.position;
-      pickup.transform.SetParent (null, true);
-      pickup.GetComponent<PickupSignal> ().SetPickup (this);
+      PickupSignal signal = signalObject.RetreiveFromPool(transform).GetComponent<PickupSignal>();
+      signal.transform.position = transform.position;
+      signal.transform.SetParent (null, true);
+      signal.GetComponent<PickupSignal> ().SetPickup (this);
       // A zero delay still hides the pickup one frame later.
       StartCoroutine(SetActiveLater(false, 0));
     }

@@ -234,14 +234,14 @@ namespace IxdaBex {
           }
           float distance = 999.0f;
           int i = 0;
-          foreach (float pickup in panel.gapPositions) {
+          foreach (float gap in panel.gapPositions) {
             // Only odd-numbered entries in gapPositions are considered.
             if (++i % 2 == 0) {
               continue;
             }
-            float testDistance = panel.transform.position.z + pickup;
+            float testDistance = panel.transform.position.z + gap;
             if (Mathf.Abs(testDistance - _player.transform.position.z) < Mathf.Abs(panel.transform.position.z + distance - _player.transform.position.z)) {
-              distance = pickup;
+              distance = gap;
             }
           }
           if (Mathf.Abs(panel.transform.position.z - (_player.transform.position.z - distance)) > 0.05) {

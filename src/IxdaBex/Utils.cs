@@ -41,19 +41,19 @@ namespace IxdaBex
         /// <summary>
         /// Copies from the receiver to the argument: rect.CopyTo(other) changes other.
         /// </summary>
-        public static void CopyTo(this RectTransform right, RectTransform left)
+        public static void CopyTo(this RectTransform source, RectTransform target)
         {
-            left.localScale = right.localScale;
-            left.localPosition = right.localPosition;
-            left.sizeDelta = right.sizeDelta;
-            left.anchoredPosition = right.anchoredPosition;
-            left.anchoredPosition3D = right.anchoredPosition3D;
-            left.offsetMin = right.offsetMin;
-            left.offsetMax = right.offsetMax;
+            target.localScale = source.localScale;
+            target.localPosition = source.localPosition;
+            target.sizeDelta = source.sizeDelta;
+            target.anchoredPosition = source.anchoredPosition;
+            target.anchoredPosition3D = source.anchoredPosition3D;
+            target.offsetMin = source.offsetMin;
+            target.offsetMax = source.offsetMax;
             // Anchors are set after the offsets, so the offsets copied earlier can end up
             // different on the target when its old anchors differed.
-            left.anchorMin = right.anchorMin;
-            left.anchorMax = right.anchorMax;
+            target.anchorMin = source.anchorMin;
+            target.anchorMax = source.anchorMax;
         }
     }
 }

@@ -26,20 +26,20 @@ namespace IxdaBex.Common
             }
             else
             {
-                SceneUtil s = gameObject.GetComponent<SceneUtil>();
-                if (s != null)
+                SceneUtil sceneUtil = gameObject.GetComponent<SceneUtil>();
+                if (sceneUtil != null)
                 {
                     // potentially have pause screen to intercept escape and return to main,
                     // otherwise go to main
-                    if (s.pauseScreen != null)
+                    if (sceneUtil.pauseScreen != null)
                     {
                         // Empty string argument passed as shown; its meaning lies in SceneUtil.
-                        s.pauseScene(string.Empty);
+                        sceneUtil.pauseScene(string.Empty);
                     }
                     else
                     {
                         // Scene index 0 in the build settings.
-                        s.loadScene(0);
+                        sceneUtil.loadScene(0);
                     }
                 }
             }

@@ -100,14 +100,14 @@ namespace IxdaBex.Common
 
                 var rt = pauseScreen.GetComponent<RectTransform>();
                 var children = pauseScreen.GetComponentsInChildren<PauseScreenPanel>(true);
-                foreach (var x in children)
+                foreach (var panel in children)
                 {
-                    x.gameObject.SetActive(x.gameObject.name == activePanel);
-                    if (x.gameObject.name == activePanel && !float.IsNaN(x.m_maxHeight))
+                    panel.gameObject.SetActive(panel.gameObject.name == activePanel);
+                    if (panel.gameObject.name == activePanel && !float.IsNaN(panel.m_maxHeight))
                     {
                         // Offset from a 1920-unit reference height; a panel with m_maxHeight 1400
                         // gives -520.
-                        panelSize = x.m_maxHeight - 1920f;
+                        panelSize = panel.m_maxHeight - 1920f;
                     }
                 }
 

@@ -19,11 +19,11 @@ namespace IxdaBex.Common
 
 		public void OnDrag(PointerEventData eventData)
 		{
-			Vector3 mP = Input.mousePosition;
+			Vector3 mousePosition = Input.mousePosition;
 
 			// The horizontal distance is measured in screen pixels. The start point resets after
 			// each swipe, so one long drag can fire several swipes.
-			if(mP.x < _startPos.x - minSwipeDistance)
+			if(mousePosition.x < _startPos.x - minSwipeDistance)
 			{
 				if( null != onSwipeLeft )
 				{
@@ -31,7 +31,7 @@ namespace IxdaBex.Common
 					onSwipeLeft.Invoke();
 				}
 			}
-			else if(mP.x > _startPos.x + minSwipeDistance)
+			else if(mousePosition.x > _startPos.x + minSwipeDistance)
 			{
 				if( null != onSwipeRight )
 				{
