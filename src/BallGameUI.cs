@@ -188,10 +188,9 @@ public class BallGameUI : MonoBehaviour {
     /// Open the main menu.
     /// </summary>
     public void openMainMenu() {
-        var demoMode = true;
         // The main menu is the game started in demo mode behind the title screen, after all
         // dialogs close.
-        UiManager.CloseAll(doOpenGame(demoMode));
+        UiManager.CloseAll(doOpenGame(true));
     }
 
     /// <summary>
@@ -199,12 +198,10 @@ public class BallGameUI : MonoBehaviour {
     /// </summary>
     public void openGame() {
         // Without an owned ball, play is not started and the store opens instead.
-        var demoMode = !SavedData.HasBall;
-        if(demoMode) {
+        if(!SavedData.HasBall) {
             openStore();
         } else {
-            var demoMode2 = false;
-            UiManager.CloseAll(doOpenGame(demoMode2));
+            UiManager.CloseAll(doOpenGame(false));
         }
         
     }

@@ -11,11 +11,9 @@ public class CoinsReward : Reward
     {
         get
         {
-            string name = base.TranslatedName;
             // The localised text carries a %1 placeholder that is swapped for the coin count, so
             // 50 coins turns "%1 coins" into "50 coins".
-            string text = name.Replace("%1", numCoins.ToString());
-            return text;
+            return base.TranslatedName.Replace("%1", numCoins.ToString());
         }
         
     }

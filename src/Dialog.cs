@@ -14,7 +14,7 @@ public class Dialog : UiPanel
     {
         base.restoreTransform();
         var rt = GetComponent<RectTransform>();
-        rt.sizeDelta = InitialSize + (UiManager.@get().uiResolution - UiManager.@get().ActualResolution);
+        rt.sizeDelta = InitialSize + (UiManager.get().uiResolution - UiManager.get().ActualResolution);
     }
 
     public void CloseDialog()

@@ -54,7 +54,7 @@ public class MeshGenerator : MonoBehaviour
         // built per vertex are never assigned.
         m.uv = uv2.ToArray();
 
-        MeshFilter filter = gameObject.AddComponent(typeof(MeshFilter)) as MeshFilter;
+        MeshFilter filter = gameObject.AddComponent<MeshFilter>();
         MeshRenderer renderer = gameObject.GetComponent<MeshRenderer>();
         if (renderer == null)
         {

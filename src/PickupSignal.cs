@@ -35,6 +35,6 @@ public class PickupSignal : MonoBehaviour {
       }
       yield return 0;
     }
-    gameObject.gameObject.ReturnToPool(0.1f);
+    gameObject.ReturnToPool(0.1f);
   }
 }

@@ -9,7 +9,7 @@
  {
      void Start()
      {
-         MeshFilter filter = GetComponent(typeof(MeshFilter)) as MeshFilter;
+         MeshFilter filter = GetComponent<MeshFilter>();
          if (filter != null)
          {
              // filter.mesh returns this object's own mesh instance, so other users of the shared

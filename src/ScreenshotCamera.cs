@@ -17,10 +17,7 @@ public class ScreenshotCamera : MonoBehaviour
 	void Awake()
 	{
 		// The texture matches the screen size at Awake; later resolution changes are not followed.
-		int width = (int)(Screen.width * 1.0f);
-		int height = (int)(Screen.height * 1.0f);
-
-		texture = new RenderTexture(width, height, 24, RenderTextureFormat.Default);
+		texture = new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.Default);
 		texture.useMipMap = false;
 		texture.wrapMode = TextureWrapMode.Clamp;
 		texture.filterMode = FilterMode.Point;

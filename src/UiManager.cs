@@ -495,7 +495,6 @@ public class UiManager : MonoBehaviour
         }
         // Always pops the top dialog, whichever dialog raised the close event.
         Dialog dialog = _dialogStack.Pop();
-        var rect = dialog.GetComponent<RectTransform>();
         // Unsubscribing keeps a later close of this dialog from popping another one.
         dialog.OnClose.RemoveListener(OnDialogClosed);
         // Call dialog's hide methods

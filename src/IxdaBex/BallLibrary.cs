@@ -63,8 +63,7 @@ namespace IxdaBex
             {
                 // Integer Range excludes the upper bound, so every index from 0 to Length-1 is
                 // possible; an empty library throws.
-                int k = UnityEngine.Random.Range(0, m_balls.Length);
-                return m_balls[k];
+                return m_balls[UnityEngine.Random.Range(0, m_balls.Length)];
             }
         }
 

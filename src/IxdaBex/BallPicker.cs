@@ -259,7 +259,7 @@ namespace IxdaBex {
 
         float getAngle(int index) {
             // Index offset as a fraction of a full turn; with 8 balls, offset 2 gives π/2.
-            return ((float) index / (float) numBalls) * Mathf.PI * 2f;
+            return ((float) index / numBalls) * Mathf.PI * 2f;
         }
 
         Vector3 getPosition(float angle) {

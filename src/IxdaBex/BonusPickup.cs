@@ -15,7 +15,7 @@ namespace IxdaBex {
       PickupSignal signal = signalObject.RetreiveFromPool(transform).GetComponent<PickupSignal>();
       signal.transform.position = transform.position;
       signal.transform.SetParent (null, true);
-      signal.GetComponent<PickupSignal> ().SetPickup (this);
+      signal.SetPickup (this);
       // A zero delay still hides the pickup one frame later.
       StartCoroutine(SetActiveLater(false, 0));
     }

@@ -64,7 +64,7 @@ namespace IxdaBex {
           for (int c = 0; c < 32; c++) {
             // Cell index over 64 cells, e.g. pixel (c=9, r=5) is cell 2 + 1*8 = 10, so pct =
             // 10/64.
-            float pct = (c / 4 + r / 4 * 8) / (float)64;
+            float pct = (c / 4 + r / 4 * 8) / 64f;
             _tileTex.SetPixel(c, r, _tileColors.Evaluate(pct)); 
           }
         }
@@ -89,7 +89,7 @@ namespace IxdaBex {
     }
 
     private Color rgb(int r, int g, int b) {
-      return new Color(r / (float)255, g / (float)255, b / (float)255);
+      return new Color(r / 255f, g / 255f, b / 255f);
     }
 
     /// <summary>

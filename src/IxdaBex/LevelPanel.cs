@@ -258,10 +258,8 @@ namespace IxdaBex {
         return true;
       }
       Vector3 pos = Camera.main.WorldToViewportPoint(transform.position);
-      float dist = pos.y;
       // Panels stay visible slightly beyond the viewport, from -0.2 to 1.02.
-      bool vis = dist > -0.2f && dist < 1.02f;
-      return vis;
+      return pos.y > -0.2f && pos.y < 1.02f;
     }
   }
 }

@@ -204,8 +204,7 @@ namespace IxdaBex{
 
     public void IncrementPlayTime(float seconds) {
       // Fractions of a second are truncated on every call, so many short calls lose time.
-      int playtimes = PlayTimeSeconds + (int)seconds;
-      DrarovioCloudPrefs.SetInt(PLAYTIME_KEY, playtimes);
+      DrarovioCloudPrefs.SetInt(PLAYTIME_KEY, PlayTimeSeconds + (int)seconds);
     }
 
     public bool IsAchieved(IAchievement achievement) {

@@ -263,7 +263,7 @@ namespace IxdaBex.Common
 
                     // Int ranges, i.e. 0 to 5
                     // graphics quality levels in rough order of importance
-                    addDefinition(new Preference(Key.Graphics, (int)3, 0, 5));
+                    addDefinition(new Preference(Key.Graphics, 3, 0, 5));
 
                     addDefinition(new Preference(Key.Language, typeof(Language), 0));
                 }

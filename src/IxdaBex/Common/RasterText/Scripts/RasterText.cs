@@ -58,7 +58,6 @@ namespace IxdaBex.Common.RasterText.Scripts
 			// A slot stays null for a character with no glyph; later passes skip it, so it takes
 			// no width.
 			var items = new Image[count];
-			float maxWidth = 0f;
 			float totalSpriteWidth = 0f;
 			for(int i =0; i<count; i++)
 			{
@@ -86,14 +85,13 @@ namespace IxdaBex.Common.RasterText.Scripts
 				float sFactor = Mathf.Min(parentTransform.rect.size.x / totalSpriteWidth, parentTransform.rect.size.y / img.sprite.rect.height);
 
 				float width = img.sprite.rect.width * sFactor;
-				maxWidth = width;
 				
 				img.rectTransform.anchoredPosition = new Vector3(totalWidth, yOffset, 0f);
 				img.rectTransform.sizeDelta = new Vector2(img.sprite.rect.width * sFactor, img.sprite.rect.height * sFactor);
 				
 				// characterSpacing multiplies the scaled width of the current glyph; 1.0 places
 				// the glyphs edge to edge.
-				totalWidth += characterSpacing * maxWidth;
+				totalWidth += characterSpacing * width;
 			}
 
 			float xOffset = 0;
