@@ -1,4 +1,4 @@
-// J20-J25: the components that scenes put on objects, each run by frames in the example's scenes.
+// The components that scenes put on objects, each run by frames in the example's scenes.
 using IxdaBex;
 using IxdaBex.Common;
 using IxdaBex.Common.RasterText.Scripts;
@@ -47,7 +47,7 @@ public class ComponentTests
     static float Signed(float deg) => deg > 180 ? deg - 360 : deg;
 
     [Fact]
-    public void J20_ClawFollowsOpenPctByItsGeometry()
+    public void ClawFollowsOpenPctByItsGeometry()
     {
         Play.Start();
         var claw = BallGamePlayer.inst.theClaw;
@@ -67,7 +67,7 @@ public class ComponentTests
     }
 
     [Fact]
-    public void J21_MeshToolsBuildFlipAndCycleMeshes()
+    public void MeshToolsBuildFlipAndCycleMeshes()
     {
         Play.Start();
         var box = Make("Box", null, g => { var m = g.AddComponent<MeshGenerator>(); m.size = new Vector3(2, 1, 1); m.segments = new Vector3(4, 1, 1); });
@@ -102,7 +102,7 @@ public class ComponentTests
     }
 
     [Fact]
-    public void J22_MovingThings()
+    public void MovingThings()
     {
         Play.Start();
         var scaler = Make("Scaler", null, g => g.AddComponent<Scaler>().m_scale = Vector3.one * 0.1f).transform;
@@ -151,7 +151,7 @@ public class ComponentTests
     }
 
     [Fact]
-    public void J23_MaterialsGlowCycleFlashAndDrift()
+    public void MaterialsGlowCycleFlashAndDrift()
     {
         Play.Start();
         UnityEngine.Random.InitState(7);
@@ -213,7 +213,7 @@ public class ComponentTests
         Make(typeof(T).Name, parent, g => { var c = g.GetComponent<T>() ?? g.AddComponent<T>(); set?.Invoke(c); }, new[] { typeof(RectTransform) }.Concat(types).ToArray()).GetComponent<T>();
 
     [Fact]
-    public void J24_UiWidgets()
+    public void UiWidgets()
     {
         Play.Start();
         var canvas = Canvas().transform;
@@ -285,7 +285,7 @@ public class ComponentTests
     }
 
     [Fact]
-    public void J25_QualityAndRenderHelpers()
+    public void QualityAndRenderHelpers()
     {
         Play.Start();
         // The start-of-game snapshot: the demo behind the title took one at the screen's size.

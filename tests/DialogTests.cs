@@ -1,4 +1,4 @@
-// J8 pause, resume and the back key, J9 dialogs, panels and transitions, J10 settings, J19 prompts.
+// Pause, resume and the back key; dialogs, panels and transitions; settings; prompts.
 using IxdaBex;
 using IxdaBex.Common;
 using StandIn;

@@ -1,4 +1,4 @@
-// J3 play, J4 the track, J5 steering by drag, J6 pickups, obstacles and hits, J7 the end of a game.
+// Play, the track, steering by drag, pickups, obstacles and hits, the end of a game.
 // The stand-in has no contacts: the tests hold the ball on the track and deliver triggers and
 // collisions as the physics engine would, with the example's roll, touch and hit lines.
 using IxdaBex;

@@ -1,4 +1,4 @@
-// J14 achievements and rewards, J15 share and invite, J17 saved data and its cloud copy, J18 localisation.
+// Achievements and rewards, share and invite, saved data and its cloud copy, localisation.
 using System.Reflection;
 using DRAROVIO.CloudPrefs;
 using IxdaBex;

@@ -1,4 +1,4 @@
-// J1 start-up to the main menu, J2 the demo rounds.
+// Start-up to the main menu, the demo rounds.
 using IxdaBex;
 using StandIn;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J11 ball picker, J12 store and in-app purchases, J13 coins counter, J16 ads.
+// Ball picker, store and in-app purchases, coins counter, ads.
 using IxdaBex;
 using IxdaBex.Common;
 using StandIn;
