@@ -47,7 +47,7 @@ namespace UnityEngine
         {
             var go = rt._gameObject;
             if (go == null) return;
-            var c = go.GetComponent(typeof(Canvas)) as Canvas;
+            var c = go.GetComponent<Canvas>();
             if (c == null || c.renderMode == RenderMode.WorldSpace) return;
             for (var p = rt._parent; p != null; p = p._parent) if (p._gameObject.GetComponent(typeof(Canvas)) != null) return;
             float k = c.ScaleFactor();
